@@ -431,7 +431,7 @@ namespace DrawControl
 			
 				
 				if(graphList != null)
-					graphList.fs(this,o.Graphics);
+					graphList.Draw(this,o.Graphics);
 
 				DrawFocusRectangle(o.Graphics);
 
@@ -475,7 +475,7 @@ namespace DrawControl
 						temp.DrawImage(backgroundImage, 0, 0, backgroundImage.Width, backgroundImage.Height);
 					
 					if(graphList != null)
-						graphList.fs(this,temp);
+						graphList.Draw(this,temp);
 
 					temp.Dispose();
 					
@@ -490,7 +490,7 @@ namespace DrawControl
 			{
 				previousCursorClip = Cursor.Clip;
 				Cursor.Clip = ownerBounds;
-				utils[(int)activeUtil].go(this, o);
+				utils[(int)activeUtil].OnMouseDown(this, o);
 			}
 			if (o.Button == MouseButtons.Right && ownerType==OwnerType.Whiteboard)
 			{
@@ -512,25 +512,25 @@ namespace DrawControl
 			list = new GraphList();
 			for(i = 0; i < graphList.Count; ++i)
 			{
-				if((graphList[i].fg(e)) == 0)
+				if((graphList[i].GetHandleNumberForPoint(e)) == 0)
 				{
 					rv = true;
 					if(lowerBase == null)
 					{
 						lowerBase = graphList[i];
 					}
-					if(graphList[i].ht())
+					if(graphList[i].IsSelected())
 					{
-						list.fs(graphList[i]);
+						list.Insert(graphList[i]);
 					}
 				}
 
 				if(rv && list.Count == 0)
 				{
-					graphList.fs(this);
-					lowerBase.fh(true);
+					graphList.UnselectAll(this);
+					lowerBase.SetSelected(true);
 					Refresh();
-					list.fs(lowerBase);
+					list.Insert(lowerBase);
 				}
 			}
 
@@ -589,7 +589,7 @@ namespace DrawControl
 				return 4;
 			}
 
-			graphList.fs(this);
+			graphList.UnselectAll(this);
 			Refresh();
 			return 0;
 		}
@@ -598,14 +598,14 @@ namespace DrawControl
 		{
 			if (o.Button == MouseButtons.Left)
 			{
-				utils[(int)activeUtil].gp(this, o);
+				utils[(int)activeUtil].OnMouseMove(this, o);
 			}
 	
 			else
 			{ 
 				if(o.Button== MouseButtons.None)
 				{
-					utils[(int)activeUtil].gp(this, o); 
+					utils[(int)activeUtil].OnMouseMove(this, o); 
 				}
 			}
 		}
@@ -615,7 +615,7 @@ namespace DrawControl
 			if (o.Button == MouseButtons.Left)
 			{
 				Cursor.Clip = previousCursorClip;
-				utils[(int)activeUtil].gq(this, o);
+				utils[(int)activeUtil].OnMouseUp(this, o);
 
 				if (movedGraphs != null)
 				{	
@@ -652,7 +652,7 @@ namespace DrawControl
 
 		private void Canvas_DoubleClick(Object e,EventArgs o)
 		{
-			utils[(int)activeUtil].go(this, o);
+			utils[(int)activeUtil].OnDoubleClick(this, o);
 		}
 
 		private void Canvas_KeyDown(Object e,System.Windows.Forms.KeyEventArgs o)
@@ -665,7 +665,7 @@ namespace DrawControl
 			}
 			else if (o.Control && o.KeyCode == Keys.A)
 			{
-				graphList.ft();
+				graphList.SelectAll();
 				Refresh();
 				o.Handled = true;
 			}
@@ -698,41 +698,41 @@ namespace DrawControl
 
 		public void SetActiveUtil(Canvas.UtilType active)
 		{
-			graphList.fs(this);
+			graphList.UnselectAll(this);
 			activeUtil = active;
-			utils[(int)activeUtil].gn(this);
+			utils[(int)activeUtil].SetCursor(this);
 			this.Controls.Clear();
 			this.Refresh();
 		}
 
 		public void SelectAll()
 		{
-			graphList.ft();
+			graphList.SelectAll();
 		}
 
 		public void UnSelectAll()
 		{
-			graphList.fs(this);
+			graphList.UnselectAll(this);
 		}
 
 		public void DeleteSelected()
 		{
-			graphList.ft(this);
+			graphList.DeleteSelection(this);
 			setReset();
 		}
 
 		public void ClearGraphList()
 		{
-			graphList.hx();
+			graphList.Clear();
 		}
 
 		public void Undo() 
 		{
 			if(this.undoAddedGraph != null)
 			{
-				graphList.ft(undoAddedGraph.hs());
+				graphList.Remove(undoAddedGraph.GetStamp());
 				System.Collections.ArrayList temp = new ArrayList();
-				temp.Add(undoAddedGraph.hs());
+				temp.Add(undoAddedGraph.GetStamp());
 				SendDeleteMessage(temp);
 			}
 			else if(this.undoResizedGraph != null)
@@ -759,14 +759,14 @@ namespace DrawControl
 					if(gb is GraphText)
 					{
 						GraphText gt = (GraphText)gb;
-						gt.gl().Text = gt.ic();
-						gt.gl(this);
-						this.GraphList.fs((GraphBase)gt, index);
+						gt.GetTextBox().Text = gt.GetText();
+						gt.FitToText(this);
+						this.GraphList.Insert((GraphBase)gt, index);
 						setGraphChangedMessage(gb, index);
 					}
 					else
 					{
-						graphList.fs(gb, index);
+						graphList.Insert(gb, index);
 						setGraphChangedMessage(gb, index);
 					}
 				}
@@ -879,11 +879,11 @@ namespace DrawControl
 					ArrayList tempGraphBase = (ArrayList)undoSendToBack[i];
 					Guid Stamp = new Guid(tempGraphBase[0].ToString());
 					int index = int.Parse(tempGraphBase[1].ToString());
-					GraphBase gb = graphList.fs(Stamp).hu();
-					graphList.ft(Stamp);
+					GraphBase gb = graphList.GetObjectById(Stamp).Clone();
+					graphList.Remove(Stamp);
 					ArrayList temp = new ArrayList();
 					temp.Add(Stamp);
-					graphList.fs(gb, index);
+					graphList.Insert(gb, index);
 				}
 				if(undoSendToBack.Count > 0) setGraphChangedMessage(undoSendToBack);
 			}
@@ -894,11 +894,11 @@ namespace DrawControl
 					ArrayList tempGraphBase = (ArrayList)undoBringToFront[i];
 					Guid Stamp = new Guid(tempGraphBase[0].ToString());
 					int index = int.Parse(tempGraphBase[1].ToString());
-					GraphBase gb = graphList.fs(Stamp).hu();
-					graphList.ft(Stamp);
+					GraphBase gb = graphList.GetObjectById(Stamp).Clone();
+					graphList.Remove(Stamp);
 					ArrayList temp = new ArrayList();
 					temp.Add(Stamp);
-					graphList.fs(gb, index);
+					graphList.Insert(gb, index);
 				}
 				if(undoBringToFront.Count > 0)
 				{
@@ -1007,49 +1007,49 @@ namespace DrawControl
 
 		public void SetPenColor(Color color, bool setCurrent)
 		{
-			graphList.fs(this, color);
+			graphList.SetColor(this, color);
 			if (setCurrent)
-				GraphBase.hv(color);
+				GraphBase.SetLatestPenColor(color);
 			Refresh();
 		}
 
 		public void SetPenWidth(int width, bool setCurrent)
 		{
-			graphList.fs(this, width);
+			graphList.SetPenWidth(this, width);
 			if (setCurrent)
-				GraphBase.hw(width);
+				GraphBase.SetLatestPenWidth(width);
 			Refresh();
 		}
 
 		public void SetFontFamily(FontFamily fFamily, bool setCurrent)
 		{
-			graphList.fs(this, fFamily);
+			graphList.SetFontFamily(this, fFamily);
 			if (setCurrent)
-				GraphText.ih(fFamily);
+				GraphText.SetLatestFontFamily(fFamily);
 			Refresh();
 		}
 
 		public void SetFontSize(float size, bool setCurrent)
 		{
-			graphList.fs(this, size);
+			graphList.SetFontSize(this, size);
 			if (setCurrent)
-				GraphText.ii(size);
+				GraphText.SetLatestFontSize(size);
 			Refresh();
 		}
 
 		public void SetFontStyle(FontStyle fStyle, bool setCurrent)
 		{
-			graphList.fs(this, fStyle);
+			graphList.SetFontStyle(this, fStyle);
 			if (setCurrent)
-				GraphText.ij(fStyle);
+				GraphText.SetLatestFontStyle(fStyle);
 			Refresh();
 		}
 
 		public void SetPointerImage(Image img, bool setCurrent)
 		{
-			graphList.fs(this, img);
+			graphList.SetPointerImage(this, img);
 			if(setCurrent)
-				GraphPointer.ib(img);
+				GraphPointer.SetGlobalImage(img);
 			Refresh();
 		}
 
@@ -1057,8 +1057,8 @@ namespace DrawControl
 		{
 			GraphPicture gp = new GraphPicture(img, x, y, img.Width, img.Height);
 
-			graphList.fs(gp);
-			graphList.hy(gp.hs());
+			graphList.Insert(gp);
+			graphList.Select(gp.GetStamp());
 
 			GraphBase tempgp = (GraphBase) gp;
 			setGraphChangedMessage(tempgp);
@@ -1068,7 +1068,7 @@ namespace DrawControl
 				GraphAdded(this.GraphList[0]);
 				System.Console.WriteLine(c.ba(-1461419655) + this.GraphList[0].ToString());
 			}
-			this.Invalidate(gp.fg(this));
+			this.Invalidate(gp.GetDrawingArea(this));
 		}
 
 		public void CutToClipboard()
@@ -1095,15 +1095,15 @@ namespace DrawControl
 			
 			for (int i = graphList.Count - 1; i >= 0; --i)
 			{
-				if (graphList[i].ht())
+				if (graphList[i].IsSelected())
 				{
-					deleted.Add(graphList[i].hs());
+					deleted.Add(graphList[i].GetStamp());
 					ArrayList thg = new ArrayList();
 					thg.Add(graphList[i]);
 					thg.Add(i);
 					undoDelete.Add(thg);
-					dnCollection.fs(graphList[i].hu());
-					graphList.ft(graphList[i].hs());
+					dnCollection.Insert(graphList[i].Clone());
+					graphList.Remove(graphList[i].GetStamp());
 				}
 			}			
 
@@ -1146,10 +1146,10 @@ namespace DrawControl
 
 			GraphList dnCollection = new GraphList();
 			
-			for(int i=0; i< graphList.fs(); ++i)  
+			for(int i=0; i< graphList.SelectionCount(); ++i)  
 			{
-				GraphBase gb = graphList.fs(i);
-				dnCollection.fs(gb.hu());
+				GraphBase gb = graphList.GetSelectedObject(i);
+				dnCollection.Insert(gb.Clone());
 			}
 
 			Clipboard.SetDataObject(new DataObject(drawingnodeFormat.Name, dnCollection ));
@@ -1186,7 +1186,7 @@ namespace DrawControl
 				{
 					if(dnCollectionTemp.Count>=0)
 					{
-						graphList.fs(this);
+						graphList.UnselectAll(this);
 						setUndoMembersNull();
 						undoPastedStamps=new ArrayList();
 					}
@@ -1201,32 +1201,32 @@ namespace DrawControl
 					int i;
 					for (i = 0; i < dnCollectionTemp.Count; ++i)
 					{
-						gb = dnCollectionTemp[i].hu();
-						gb.fh(Guid.NewGuid());
+						gb = dnCollectionTemp[i].Clone();
+						gb.SetStamp(Guid.NewGuid());
 						collectionOfPastedGraphBases.Add(gb);
 
-						r = gb.fg();
+						r = gb.GetBounds();
 						if (r.X < minX)
 						{
-							r = gb.fg();
+							r = gb.GetBounds();
 							minX = r.X;
 						}
-						r = gb.fg();
+						r = gb.GetBounds();
 						if (r.Y < minY)
 						{
-							r = gb.fg();
+							r = gb.GetBounds();
 							minY = r.Y;
 						}
-						r = gb.fg();
+						r = gb.GetBounds();
 						if (r.Right > maxX)
 						{
-							r = gb.fg();
+							r = gb.GetBounds();
 							maxX = r.Right;
 						}
-						r = gb.fg();
+						r = gb.GetBounds();
 						if (r.Bottom > maxY)
 						{
-							r = gb.fg();
+							r = gb.GetBounds();
 							maxY = r.Bottom;
 						}
 					}
@@ -1238,32 +1238,32 @@ namespace DrawControl
 						{
 							int xOffset = rightClickPoint.X-minX;
 							int yOffset = rightClickPoint.Y-minY;
-							gb.fg(xOffset, yOffset);
+							gb.Move(xOffset, yOffset);
 						}
 						else 
 						{
 							if(this.ownerType==OwnerType.Whiteboard)
 							{
-								gb.fg(10, 10);
+								gb.Move(10, 10);
 							}
 							if (this.ownerType == OwnerType.MarkerTool)
 							{
 								//paste in the upper left corner if it does not fit
 								if(maxX > this.Bounds.Right || maxY > this.Bounds.Bottom)
 								{
-									gb.fg(-minX, -minY);
+									gb.Move(-minX, -minY);
 								}	
 								else
 								{
-									gb.fg(10, 10);
+									gb.Move(10, 10);
 								}	
 							}
 						}
 						
-						this.GraphList.fs(gb);
-						undoPastedStamps.Add(gb.hs());
+						this.GraphList.Insert(gb);
+						undoPastedStamps.Add(gb.GetStamp());
 
-						gb.fh(true);
+						gb.SetSelected(true);
 
 						if (connected)
 						{
@@ -1285,12 +1285,12 @@ namespace DrawControl
 	
 		public void SetSendToBack()
 		{
-			graphList.ia(this);
+			graphList.MoveSelectionToFront(this);
 		}
 
 		public void SetBringToFront()
 		{
-			graphList.hz(this);
+			graphList.MoveSelectionToBack(this);
 		}
 
 		private void setGraphChangedMessage(GraphBase gb, int index)
@@ -1338,10 +1338,10 @@ namespace DrawControl
 			for(int i=0;i<gbc.Count;++i)
 			{
 				condition = new ArrayList();
-				condition.Add(((GraphBase)gbc[i]).hs().ToString());
+				condition.Add(((GraphBase)gbc[i]).GetStamp().ToString());
 				if(gbc[i] is GraphFreeHand)
 				{
-					ArrayList tempArrayList = ((GraphFreeHand)gbc[i]).fl();
+					ArrayList tempArrayList = ((GraphFreeHand)gbc[i]).GetPen();
 					Point p1 = (Point)tempArrayList[0];
 					condition.Add(p1.X.ToString());
 					condition.Add(p1.Y.ToString());
@@ -1353,26 +1353,26 @@ namespace DrawControl
 				else if(gbc[i] is GraphLine)
 				{
 					GraphLine tempGL = (GraphLine)gbc[i];
-					condition.Add(tempGL.fq().X.ToString());
-					condition.Add(tempGL.fq().Y.ToString());
-					condition.Add(tempGL.fr().X.ToString());
-					condition.Add(tempGL.fr().Y.ToString());
+					condition.Add(tempGL.GetStartPoint().X.ToString());
+					condition.Add(tempGL.GetStartPoint().Y.ToString());
+					condition.Add(tempGL.GetEndPoint().X.ToString());
+					condition.Add(tempGL.GetEndPoint().Y.ToString());
 				}
 				else if(gbc[i] is GraphArrow)
 				{
 					GraphArrow tempGA = (GraphArrow)gbc[i];
-					condition.Add(tempGA.fd().X.ToString());
-					condition.Add(tempGA.fd().Y.ToString());
-					condition.Add(tempGA.fe().X.ToString());
-					condition.Add(tempGA.fe().Y.ToString());
+					condition.Add(tempGA.GetStartPoint().X.ToString());
+					condition.Add(tempGA.GetStartPoint().Y.ToString());
+					condition.Add(tempGA.GetEndPoint().X.ToString());
+					condition.Add(tempGA.GetEndPoint().Y.ToString());
 				}
 				else 
 				{
-					condition.Add(((GraphBase)gbc[i]).fg().X.ToString());
-					condition.Add(((GraphBase)gbc[i]).fg().Y.ToString());
+					condition.Add(((GraphBase)gbc[i]).GetBounds().X.ToString());
+					condition.Add(((GraphBase)gbc[i]).GetBounds().Y.ToString());
 					
-					condition.Add(((GraphBase)gbc[i]).fg().Width.ToString());
-					condition.Add(((GraphBase)gbc[i]).fg().Height.ToString());
+					condition.Add(((GraphBase)gbc[i]).GetBounds().Width.ToString());
+					condition.Add(((GraphBase)gbc[i]).GetBounds().Height.ToString());
 				}
 
 				managerOfGraphBase.Add(condition);
@@ -1398,30 +1398,30 @@ namespace DrawControl
 		private ArrayList setMementoAfterChange(GraphBase gb)
 		{
 			ArrayList condition = new ArrayList();
-			condition.Add(gb.hs().ToString());
+			condition.Add(gb.GetStamp().ToString());
 			if(gb is GraphLine)
 			{
 				GraphLine tempGL = (GraphLine)gb;
-				condition.Add(tempGL.fq().X.ToString());
-				condition.Add(tempGL.fq().Y.ToString());
-				condition.Add(tempGL.fr().X.ToString());
-				condition.Add(tempGL.fr().Y.ToString());
+				condition.Add(tempGL.GetStartPoint().X.ToString());
+				condition.Add(tempGL.GetStartPoint().Y.ToString());
+				condition.Add(tempGL.GetEndPoint().X.ToString());
+				condition.Add(tempGL.GetEndPoint().Y.ToString());
 			}
 			else if(gb is GraphArrow)
 			{
 				GraphArrow tempGA = (GraphArrow)gb;
-				condition.Add(tempGA.fd().X.ToString());
-				condition.Add(tempGA.fd().Y.ToString());
-				condition.Add(tempGA.fe().X.ToString());
-				condition.Add(tempGA.fe().Y.ToString());
+				condition.Add(tempGA.GetStartPoint().X.ToString());
+				condition.Add(tempGA.GetStartPoint().Y.ToString());
+				condition.Add(tempGA.GetEndPoint().X.ToString());
+				condition.Add(tempGA.GetEndPoint().Y.ToString());
 			}
 			else 
 			{
-				condition.Add(gb.fg().X.ToString());
-				condition.Add(gb.fg().Y.ToString());
+				condition.Add(gb.GetBounds().X.ToString());
+				condition.Add(gb.GetBounds().Y.ToString());
 				
-				condition.Add(gb.fg().Width.ToString());
-				condition.Add(gb.fg().Height.ToString());
+				condition.Add(gb.GetBounds().Width.ToString());
+				condition.Add(gb.GetBounds().Height.ToString());
 			}
 			return condition;
 		}
@@ -1591,7 +1591,7 @@ namespace DrawControl
 			else if(received is GraphBase)
 			{
 				receivedGraphBase((GraphBase) received);
-				this.Invalidate(((GraphBase)received).fg(this));
+				this.Invalidate(((GraphBase)received).GetDrawingArea(this));
 			}
 		}
 
@@ -1600,7 +1600,7 @@ namespace DrawControl
 			bool Exists = false;
 			for(int i=0; i<graphList.Count; i++)
 			{
-				if((graphList[i]).hs()==gb.hs()){
+				if((graphList[i]).GetStamp()==gb.GetStamp()){
 					Exists=true;
 					break;
 				}
@@ -1621,14 +1621,14 @@ namespace DrawControl
 			if (e is GraphText)
 			{
 				GraphText gt = (GraphText)e;
-				gt.gl().Text = gt.ic();
-				gt.gl(this);
-				this.GraphList.fs((GraphBase)gt);
+				gt.GetTextBox().Text = gt.GetText();
+				gt.FitToText(this);
+				this.GraphList.Insert((GraphBase)gt);
 			}
 			else
 			{
-				this.GraphList.fs(e);
-				System.Drawing.Rectangle tempRec = e.fg(this);
+				this.GraphList.Insert(e);
+				System.Drawing.Rectangle tempRec = e.GetDrawingArea(this);
 				this.Invalidate(tempRec);
 			}
 			setGraphChangedMessage(e);
@@ -1667,7 +1667,7 @@ namespace DrawControl
 						ArrayList condition;
 						GraphBase gb = (GraphBase)group[1];
 						int index = int.Parse(group[2].ToString());
-						graphList.fs(gb, index);
+						graphList.Insert(gb, index);
 						break;
 
 					case CommandType.ChangeIndex:
@@ -1684,7 +1684,7 @@ namespace DrawControl
 						break;
 					
 					case CommandType.Select:
-						graphList.fs(this);
+						graphList.UnselectAll(this);
 						condition = (ArrayList)group[1];
 						ProcessReceivedSelectArrayList(condition);
 						System.Console.WriteLine(c.ba(-1461419695) + CommandType.Select.ToString());
@@ -1828,10 +1828,10 @@ namespace DrawControl
 				// Index
 				int index = int.Parse(IndexList[1].ToString());												
 				// take it out
-				GraphBase temp = graphList.fs(stamp).hu();
-				graphList.ft(stamp);
+				GraphBase temp = graphList.GetObjectById(stamp).Clone();
+				graphList.Remove(stamp);
 				// put it back to right index
-				graphList.fs(temp, index);			
+				graphList.Insert(temp, index);			
 			}
 		}
 
@@ -1840,17 +1840,17 @@ namespace DrawControl
 			for(int i=0;i<group.Count;++i)
 			{
 				Guid stamp = new Guid(group[i].ToString());
-				graphList.ft(stamp);
+				graphList.Remove(stamp);
 			}
 		}
 
 		private void ProcessReceivedSelectArrayList(ArrayList group)
 		{
-			this.GraphList.fs(this);
+			this.GraphList.UnselectAll(this);
 			for(int i=0;i<group.Count;++i)
 			{
 				Guid guid = new Guid(group[i].ToString());
-				this.GraphList.hy(guid);		
+				this.GraphList.Select(guid);		
 			}
 		}
 
@@ -1866,7 +1866,7 @@ namespace DrawControl
 			width = int.Parse(group[3].ToString());
 			int height;
 			height = int.Parse(group[4].ToString());
-			this.GraphList.fs(stamp, x, y, width, height);
+			this.GraphList.SetPosition(stamp, x, y, width, height);
 		}
 
 		private void ProcessReceivedMoveArrayList(ArrayList group)
@@ -1886,7 +1886,7 @@ namespace DrawControl
 				dx = int.Parse(temp[3].ToString());
 				dy = int.Parse(temp[4].ToString());
 
-				this.GraphList.fs(stamp, x, y, dx, dy);
+				this.GraphList.SetPosition(stamp, x, y, dx, dy);
 			}
 		}
 
@@ -1897,9 +1897,9 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
-						this.GraphList[j].fh(color);
+						this.GraphList[j].SetPenColor(color);
 					}
 				}
 			}
@@ -1912,9 +1912,9 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
-						this.GraphList[j].fh(width);
+						this.GraphList[j].SetPenWidth(width);
 					}
 				}
 			}
@@ -1924,7 +1924,7 @@ namespace DrawControl
 		{
 			for(int i=0; i<this.GraphList.Count; ++i )
 			{
-				if(this.GraphList[i].hs()==stamp)
+				if(this.GraphList[i].GetStamp()==stamp)
 				{
 	
 					GraphBase TempGraphBase = this.GraphList[i];
@@ -1932,9 +1932,9 @@ namespace DrawControl
 					if(TempGraphBase is GraphText)
 					{
 						GraphText tempGraphText = (GraphText)TempGraphBase;
-						tempGraphText.gl(temp);
-						tempGraphText.gl().Text = temp;
-						tempGraphText.gl(this);
+						tempGraphText.SetText(temp);
+						tempGraphText.GetTextBox().Text = temp;
+						tempGraphText.FitToText(this);
 					}
 				}
 			}
@@ -1947,12 +1947,12 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						GraphBase temp = this.GraphList[j];
 						if(temp is GraphText)
 						{
-							((GraphText)temp).gl(family);
+							((GraphText)temp).SetFontFamily(family);
 						}
 					}
 				}
@@ -1966,12 +1966,12 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						GraphBase temp = this.GraphList[j];
 						if(temp is GraphText)
 						{
-							((GraphText)temp).gl(size);
+							((GraphText)temp).SetFontSize(size);
 						}
 					}
 				}
@@ -1985,12 +1985,12 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						GraphBase temp = this.GraphList[j];
 						if(temp is GraphText)
 						{
-							((GraphText)temp).gl(style);
+							((GraphText)temp).SetFontStyle(style);
 						}
 					}
 				}
@@ -2004,12 +2004,12 @@ namespace DrawControl
 				Guid stamp = new Guid(group[i].ToString());
 				for(int j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						GraphBase TempGraphBase = this.GraphList[j];
 						if(TempGraphBase is GraphPointer)
 						{
-							((GraphPointer)TempGraphBase).fx(image);
+							((GraphPointer)TempGraphBase).SetImage(image);
 						}
 					}
 				}
@@ -2026,17 +2026,17 @@ namespace DrawControl
 				Guid stamp = new Guid(group[k].ToString());
 				for(j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						tempAL.Add(this.graphList[j]);
-						this.graphList.ft(this.GraphList[j].hs());
+						this.graphList.Remove(this.GraphList[j].GetStamp());
 					}
 				}
 			}
 
 			for(i=0; i<tempAL.Count; i++)
 			{
-				this.graphList.fs((GraphBase)tempAL[i]);
+				this.graphList.Insert((GraphBase)tempAL[i]);
 			}
 		}
 
@@ -2050,17 +2050,17 @@ namespace DrawControl
 				Guid stamp = new Guid(group[k].ToString());
 				for(j=0; j<this.GraphList.Count; ++j )
 				{
-					if(this.GraphList[j].hs()==stamp)
+					if(this.GraphList[j].GetStamp()==stamp)
 					{
 						tempAL.Add(this.graphList[j]);
-						this.graphList.ft(this.GraphList[j].hs());
+						this.graphList.Remove(this.GraphList[j].GetStamp());
 					}
 				}
 			}
 
 			for(i=0; i<tempAL.Count; i++)
 			{
-				this.graphList.ft((GraphBase)tempAL[i]);
+				this.graphList.Add((GraphBase)tempAL[i]);
 			}
 		}
 
@@ -2069,29 +2069,29 @@ namespace DrawControl
 			if ((ownerType == OwnerType.Whiteboard) && (gb!=null))
 			{
 				int distanceModifier = 0;
-				System.Drawing.Point gbPoint = new Point(gb.fg().Right + distanceModifier, gb.fg().Bottom + distanceModifier);
-				if(gb.hs()==this.rightmostGraph && gb.fg().Right < this.maxRight)
+				System.Drawing.Point gbPoint = new Point(gb.GetBounds().Right + distanceModifier, gb.GetBounds().Bottom + distanceModifier);
+				if(gb.GetStamp()==this.rightmostGraph && gb.GetBounds().Right < this.maxRight)
 				{
 					this.setReset();
 					return;
 				}
-				if(gb.hs()==this.bottommostGraph && gb.fg().Bottom < this.maxBottom)
+				if(gb.GetStamp()==this.bottommostGraph && gb.GetBounds().Bottom < this.maxBottom)
 				{
 					this.setReset();
 					return;
 				}
 
-				GraphBase temp = gb.hu();
+				GraphBase temp = gb.Clone();
 				if(gbPoint.X > this.maxRight) 
 				{
 					this.maxRight=gbPoint.X;
-					this.rightmostGraph=temp.hs();
+					this.rightmostGraph=temp.GetStamp();
 				}
 				
 				if(gbPoint.Y > this.maxBottom) 
 				{
 					this.maxBottom=gbPoint.Y;
-					this.bottommostGraph=temp.hs();
+					this.bottommostGraph=temp.GetStamp();
 				}
 				try
 				{
@@ -2130,18 +2130,18 @@ namespace DrawControl
 					GraphBase temp = graphList[i];
 					
 					int distanceModifier = 5;
-					System.Drawing.Point gbPoint = new Point(temp.fg().Right + distanceModifier, temp.fg().Bottom + distanceModifier);
+					System.Drawing.Point gbPoint = new Point(temp.GetBounds().Right + distanceModifier, temp.GetBounds().Bottom + distanceModifier);
 					
 					if(gbPoint.X>this.maxRight) 
 					{
 						this.maxRight=gbPoint.X;
-						this.rightmostGraph=temp.hs();
+						this.rightmostGraph=temp.GetStamp();
 					}
 					
 					if(gbPoint.Y>this.maxBottom) 
 					{
 						this.maxBottom=gbPoint.Y;
-						this.bottommostGraph=temp.hs();
+						this.bottommostGraph=temp.GetStamp();
 					}
 				}
 				((System.Windows.Forms.ScrollableControl)this.Parent).AutoScrollMinSize = new Size(maxRight, maxBottom);

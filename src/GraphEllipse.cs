@@ -77,7 +77,7 @@ namespace DrawControl
 			// The ellipse is inscribed in the rectangle GetRectangleAfterErase returns and stroked
 			// in the shape's own colour and width.
 			Pen pen = new Pen(penColor, penWidth);
-			g.DrawEllipse(pen, GetRectangleAfterErase(rectangle));
+			g.DrawEllipse(pen, GetResidentialRectangle(rectangle));
 			pen.Dispose();
 		}
 	}

@@ -88,8 +88,8 @@ namespace DrawControl
 			for( int i = graphList.Count - 1; i >= 0; i-- )
 			{
 				gb = (GraphBase)this.graphList[i];
-				gb.DrawGraph(canvas, graphics);
-				if ( gb.IsSelected() ) gb.DrawHandles(graphics);
+				gb.Draw(canvas, graphics);
+				if ( gb.IsSelected() ) gb.DrawTracker(graphics);
 			}
 		}
 
@@ -135,7 +135,7 @@ namespace DrawControl
 			// If ids repeat, the first match in list order is returned.
 			for(int i = 0; i < graphList.Count; ++i)
 			{
-				if ( ((GraphBase)graphList[i]).GetId() == id)
+				if ( ((GraphBase)graphList[i]).GetStamp() == id)
 				{
 					return (GraphBase)graphList[i];
 				}
@@ -188,7 +188,7 @@ namespace DrawControl
 			UnselectAll(canvas);
 			foreach (GraphBase gr in this.graphList)
 			{
-				if( gr.HitTestRectangle(selectRectangle) )
+				if( gr.IsFullyInRectangle(selectRectangle) )
 				{
 					gr.SetSelected(true);
 				}
@@ -201,7 +201,7 @@ namespace DrawControl
 			// selected.
 			for( int i = graphList.Count - 1; i >= 0; i-- )
 			{
-				if ( ((GraphBase)graphList[i]).GetId() == id )
+				if ( ((GraphBase)graphList[i]).GetStamp() == id )
 				{
 					((GraphBase)graphList[i]).SetSelected(true);
 				}
@@ -222,8 +222,8 @@ namespace DrawControl
 					undoItem.Add((GraphBase)(graphList[i]));
 					undoItem.Add(i);
 					undoInfo.Add(undoItem);
-					idsToRemove.Add(((GraphBase)graphList[i]).GetId());
-					Delete(drawCanvas, ((GraphBase)graphList[i]).GetId());
+					idsToRemove.Add(((GraphBase)graphList[i]).GetStamp());
+					Delete(drawCanvas, ((GraphBase)graphList[i]).GetStamp());
 				}
 			}
 			drawCanvas.Controls.Clear();
@@ -237,7 +237,7 @@ namespace DrawControl
 				// [A,B,C] with A and C selected records (C,2),(A,0). After reversing, inserting A
 				// at 0 gives [A,B], and then inserting C at 2 gives [A,B,C].
 				undoInfo.Reverse();
-				drawCanvas.AddUndoDelete(undoInfo);
+				drawCanvas.SetUndoDeletedGraphs(undoInfo);
 				drawCanvas.SetUndoStatus(true);
 
 				drawCanvas.SendDeleteMessage(idsToRemove);
@@ -250,7 +250,7 @@ namespace DrawControl
 			// skip the next item.
 			for( int i = graphList.Count - 1; i >= 0; i-- )
 			{
-				if ( ((GraphBase)graphList[i]).GetId() == id )
+				if ( ((GraphBase)graphList[i]).GetStamp() == id )
 				{
 					graphList.RemoveAt(i);
 				}
@@ -261,7 +261,7 @@ namespace DrawControl
 		{
 			for( int i = graphList.Count - 1; i >= 0; i-- )
 			{
-				if ( ((GraphBase)graphList[i]).GetId() == id )
+				if ( ((GraphBase)graphList[i]).GetStamp() == id )
 				{
 					graphList.RemoveAt(i);
 				}
@@ -274,9 +274,9 @@ namespace DrawControl
 			// message is sent.
 			for( int i = graphList.Count - 1; i >= 0; i-- )
 			{
-				if ( ((GraphBase)graphList[i]).GetId() == id )
+				if ( ((GraphBase)graphList[i]).GetStamp() == id )
 				{
-					((GraphBase)graphList[i]).SetPosition(left, top, width, height);
+					((GraphBase)graphList[i]).SetBounds(left, top, width, height);
 				}
 			}
 		}
@@ -293,9 +293,9 @@ namespace DrawControl
 					// The old colour is read before SetColor overwrites it. The colors and listIds
 					// lists are parallel: position k of colors belongs to the id at position k,
 					// which lets undo restore each item.
-					colors.Add(gr.GetColor());
-					gr.SetColor(color);
-					listIds.Add(gr.GetId());
+					colors.Add(gr.GetPenColor());
+					gr.SetPenColor(color);
+					listIds.Add(gr.GetStamp());
 				}
 			}
 			if (listIds.Count > 0)
@@ -304,9 +304,9 @@ namespace DrawControl
 				ArrayList undoInfo = new ArrayList();
 				undoInfo.Add(listIds);
 				undoInfo.Add(colors);
-				drawCanvas.AddUndoColor(undoInfo);
+				drawCanvas.SetUndoColors(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedColorMessage(listIds, color);
+				drawCanvas.SendColorMessage(listIds, color);
 			}
 		}
 
@@ -323,7 +323,7 @@ namespace DrawControl
 					// position as its id.
 					penWidths.Add(gr.GetPenWidth());
 					gr.SetPenWidth(penWidthCounter);
-					listIds.Add(gr.GetId());
+					listIds.Add(gr.GetStamp());
 				}
 			}
 			if (listIds.Count > 0)
@@ -332,9 +332,9 @@ namespace DrawControl
 				undoInfo = new ArrayList();
 				undoInfo.Add(listIds);
 				undoInfo.Add(penWidths);
-				drawCanvas.AddUndoPenWidth(undoInfo);
+				drawCanvas.SetUndoWidths(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedPenWidthMessage(listIds, penWidthCounter);
+				drawCanvas.SendWidthMessage(listIds, penWidthCounter);
 			}
 		}
 
@@ -352,7 +352,7 @@ namespace DrawControl
 					GraphText grt = (GraphText)gr;
 					fontNames.Add(grt.GetFontFamily());
 					grt.SetFontFamily(fontFamilyName);
-					listIds.Add(gr.GetId());
+					listIds.Add(gr.GetStamp());
 				}
 			}
 
@@ -362,9 +362,9 @@ namespace DrawControl
 				undoInfo = new ArrayList();
 				undoInfo.Add(listIds);
 				undoInfo.Add(fontNames);
-				drawCanvas.AddUndoFontFamily(undoInfo);
+				drawCanvas.SetUndoFontFamilies(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedFontFamilyMessage(listIds, fontFamilyName);
+				drawCanvas.SendFontFamilyMessage(listIds, fontFamilyName);
 			}
 		}
 
@@ -380,7 +380,7 @@ namespace DrawControl
 					GraphText grt = (GraphText)gr;
 					fontSizes.Add(grt.GetFontSize());
 					grt.SetFontSize(fontSizeCounter);
-					listIds.Add(gr.GetId());
+					listIds.Add(gr.GetStamp());
 				}
 			}
 
@@ -390,9 +390,9 @@ namespace DrawControl
 				undoInfo = new ArrayList();
 				undoInfo.Add(listIds);
 				undoInfo.Add(fontSizes);
-				drawCanvas.AddUndoFontSize(undoInfo);
+				drawCanvas.SetUndoFontSizes(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedFontSizeMessage(listIds, fontSizeCounter);
+				drawCanvas.SendFontSizeMessage(listIds, fontSizeCounter);
 			}
 		}
 
@@ -409,7 +409,7 @@ namespace DrawControl
 					GraphText grt = (GraphText)gr;
 					fontStyles.Add(grt.GetFontStyle());
 					grt.SetFontStyle(fontStyleCounter);
-					listIds.Add(grt.GetId());
+					listIds.Add(grt.GetStamp());
 				}
 			}
 			if (listIds.Count > 0)
@@ -418,9 +418,9 @@ namespace DrawControl
 				undoInfo = new ArrayList();
 				undoInfo.Add(listIds);
 				undoInfo.Add(fontStyles);
-				drawCanvas.AddUndoFontStyle(undoInfo);
+				drawCanvas.SetUndoFontStyles(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedFontStyleMessage(listIds, fontStyleCounter);
+				drawCanvas.SendFontStyleMessage(listIds, fontStyleCounter);
 			}
 		}
 
@@ -438,7 +438,7 @@ namespace DrawControl
 					GraphPointer grp = (GraphPointer)gr;
 					imagesByIds.Add(grp.GetImage());
 					grp.SetImage(image);
-					listIds.Add(grp.GetId());
+					listIds.Add(grp.GetStamp());
 				}
 			}
 			if (listIds.Count > 0)
@@ -447,9 +447,9 @@ namespace DrawControl
 				changedItems = new ArrayList();
 				changedItems.Add(listIds);
 				changedItems.Add(imagesByIds);
-				drawCanvas.AddUndoPointer(changedItems);
+				drawCanvas.SetUndoPointerImages(changedItems);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendchangedPointerMessage(listIds, image);
+				drawCanvas.SendPointerImageMessage(listIds, image);
 			}
 		}
 
@@ -471,10 +471,10 @@ namespace DrawControl
 				{
 					GraphBase gr = ((GraphBase)graphList[i]);
 					undoInfo = new ArrayList();
-					undoInfo.Add(gr.GetId());
+					undoInfo.Add(gr.GetStamp());
 					undoInfo.Add(i);
 					undoMoveIndexes.Add(undoInfo);
-					ids.Add(gr.GetId());
+					ids.Add(gr.GetStamp());
 					backwardedItemIndex.Add((GraphBase)graphList[i]);
 					graphList.RemoveAt(i);
 				}
@@ -490,9 +490,9 @@ namespace DrawControl
 			if( ids.Count > 0 )
 			{
 				drawCanvas.setUndoMembersNull();
-				drawCanvas.AddUndoBackward(undoMoveIndexes);
+				drawCanvas.SetUndoBringToFront(undoMoveIndexes);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendBackwardMessage(ids);
+				drawCanvas.SendBringToFrontMessage(ids);
 			}
 			// Refresh runs even when nothing moved; the return value tells the caller whether
 			// anything did.
@@ -516,10 +516,10 @@ namespace DrawControl
 				{
 					GraphBase gr = ((GraphBase)graphList[i]);
 					undoInfo = new ArrayList();
-					undoInfo.Add(gr.GetId());
+					undoInfo.Add(gr.GetStamp());
 					undoInfo.Add(i);
 					undoMoveIndexes.Add(undoInfo);
-					ids.Add(gr.GetId());
+					ids.Add(gr.GetStamp());
 					forwardedItemIndex.Add((GraphBase)graphList[i]);
 					graphList.RemoveAt(i);
 				}
@@ -535,9 +535,9 @@ namespace DrawControl
 			if( ids.Count > 0 )
 			{
 				drawCanvas.setUndoMembersNull();
-				drawCanvas.AddUndoForward(undoMoveIndexes);
+				drawCanvas.SetUndoSendToBack(undoMoveIndexes);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendForwardMessage(ids);
+				drawCanvas.SendSendToBackMessage(ids);
 			}
 			drawCanvas.Refresh();
 			return forwardedItemIndex.Count > 0;

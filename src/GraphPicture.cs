@@ -68,7 +68,7 @@ namespace DrawControl
 
 		#region internal methods
 
-		internal override void DrawGraph(Canvas canvas, Graphics graphics)
+		internal override void Draw(Canvas canvas, Graphics graphics)
 		{
 			// Normalizing the bounds lets a picture resized past its opposite edge draw in the
 			// positive-size area.

@@ -91,7 +91,7 @@ namespace DrawControl
 			globalImage = image;
 		}
 
-		internal override void DrawGraph(Canvas canvas, Graphics graphics)
+		internal override void Draw(Canvas canvas, Graphics graphics)
 		{
 			// Draws the marker's own image, not the shared one, into the normalized bounds.
 			graphics.DrawImage(this.image, GraphRectangle.GetResidentialRectangle(rectangle));

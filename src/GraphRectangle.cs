@@ -176,7 +176,7 @@ namespace DrawControl
 		/// </summary>
 		/// <param name="graphics">graphics - объект класса Graphics на цель вывода картинки.
 		/// </param>
-		internal override void DrawGraph(Canvas canvas, Graphics graphics)
+		internal override void Draw(Canvas canvas, Graphics graphics)
 		{
 			// A new Pen is made on each call from the current colour and width and is disposed
 			// right after drawing.
@@ -191,14 +191,14 @@ namespace DrawControl
 		/// </summary>
 		/// <param name="dx">Координата смещения по x.</param>
 		/// <param name="dy">Координата смещения по y.</param>
-		internal override void Shift(int dx, int dy)
+		internal override void Move(int dx, int dy)
 		{
 			// Only the position moves; the size, including a negative one, is kept.
 			this.rectangle.X = this.rectangle.X + dx;
 			this.rectangle.Y = this.rectangle.Y + dy;
 		}
 
-		internal override void SetPosition(int left, int top, int width, int height)
+		internal override void SetBounds(int left, int top, int width, int height)
 		{
 			// Overwrites all four values as given, without normalizing them.
 			this.rectangle.X = left;
@@ -212,7 +212,7 @@ namespace DrawControl
 		/// </summary>
 		/// <param name="handleNumber">Порядковый номер привязки, согласно статическому
 		/// классу GraphHandles.</param>
-		internal override Point GetHandlePoint(int handleNumber)
+		internal override Point GetHandle(int handleNumber)
 		{
 			int x, y;
 			// Integer division truncates toward zero. Example: X 10 and Width 25 give a centre of
@@ -282,7 +282,7 @@ namespace DrawControl
 		/// <param name="point">Новые координаты handle привязки.</param>
 		/// <param name="handleNumber">Порядковый номер handle привязки, согласно статическому
 		/// классу GraphHandles.</param>
-		internal override void MoveHandleTo(Point point, int handleNumber)
+		internal override void SetHandle(Point point, int handleNumber)
 		{
 			// Right and Bottom are X+Width and Y+Height, so the edges a handle does not move stay
 			// where they are.
@@ -348,7 +348,7 @@ namespace DrawControl
 		/// координаты имеет выделенный прямоугольник.
 		/// </summary>
 		/// <returns> Метод возвращает информацию о выделенном прямоугольнике.</returns>
-		internal override Rectangle GetPosition()
+		internal override Rectangle GetBounds()
 		{
 			// Returns the stored bounds as they are, which may have a negative size.
 			return this.rectangle;
@@ -357,7 +357,7 @@ namespace DrawControl
 		/// <summary> GetSelectionRectangle - метод отвечает за нормализацию выделенного прямоугольника.
 		/// </summary>
 		/// <returns> Метод возвращает пережерживающий прямоугольник.</returns>
-		internal override Rectangle GetSelectionRectangle(Canvas canvas)
+		internal override Rectangle GetDrawingArea(Canvas canvas)
 		{
 			int xCoefficient = this.rectangle.X;
 			int yCoefficient = this.rectangle.Y;
@@ -395,7 +395,7 @@ namespace DrawControl
 		/// <returns> Метод возвращает номер привязки. Если нельзя совершить над привязкой никаких 
 		/// действий возвращается -1. Если привязку нельзя нажать но можно выполнить действия с фигурой 
 		/// возвращается 0. </returns>
-		internal override int GetCurrentHandle(Point point)
+		internal override int GetHandleNumberForPoint(Point point)
 		{
 			// Handles are tested only on a selected shape, starting at handle 1; the first handle
 			// rectangle that contains the point wins.
@@ -406,7 +406,7 @@ namespace DrawControl
 			
 			// A point inside the body but on no handle reports GraphHandles.None; a point
 			// elsewhere reports -1.
-			if(this.HitTest(point))
+			if(this.IsHitByPoint(point))
 				return (int)GraphHandles.None;
 			else
 				return -1;
@@ -417,7 +417,7 @@ namespace DrawControl
 		/// <param name="point">Точка, в которую мы хотим нажать.</param>
 		/// <returns> Метод возвращает true - если прямоугольник полностью или 
 		/// частично покрывает точку. </returns>
-		internal override bool HitTest(Point point)
+		internal override bool IsHitByPoint(Point point)
 		{
 			// Tests the stored bounds, not the expanded selection frame.
 			return this.rectangle.Contains(point);
@@ -430,7 +430,7 @@ namespace DrawControl
 		/// кликнул мышью.</param>
 		/// <returns> Метод возвращает true - если выбранный курсором фигурой прямоугольник 
 		/// пересекается с выделенной обласью. </returns>
-		internal override bool HitTestRectangle(Rectangle rectangle)
+		internal override bool IsFullyInRectangle(Rectangle rectangle)
 		{
 			// The parameter hides the field, so this.rectangle is needed to reach the stored
 			// bounds; touching edges do not count as intersecting.
@@ -440,7 +440,7 @@ namespace DrawControl
 		/// <summary> Normalize - метод реализующий нормализацию прямоугольника. Если ширина и 
 		/// высота прямоугольника меньше нуля.
 		/// </summary>
-		internal override void Normalize()
+		internal override void Transform()
 		{
 			// Writes the corner-swapped form back, leaving the width and height non-negative.
 			rectangle = GetResidentialRectangle(this.rectangle);
