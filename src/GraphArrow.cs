@@ -362,9 +362,10 @@ namespace DrawControl
 
 		internal override bool IsHitByPoint(Point point)
 		{
-			// Builds the region on demand, because Invalidate may have cleared it.
+			// Builds the region on demand, because Invalidate may have cleared it. The outline test
+			// finds the line where GraphicsPath.Widen does nothing (libgdiplus, Mono).
 			CreateObjects();
-			return _region.IsVisible(point);
+			return _region.IsVisible(point) || _path.IsOutlineVisible(point, _pen);
 		}
 
 		internal override bool IsFullyInRectangle(Rectangle rectangle)

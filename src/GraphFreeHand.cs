@@ -303,6 +303,8 @@ namespace DrawControl
 				leftTopPoint = (Point)_pen[0];
 				rightBottomPoint = Point.Empty;
 			}
+			// Moves a copy of the list, so that a copy made by Clone (Undo's) keeps its points
+			_pen = new ArrayList(_pen);
 			for (int i = 0; i < _pen.Count; i++)
 			{
 				// The ArrayList holds boxed Point structs, so each entry is replaced with a new

@@ -101,8 +101,9 @@ namespace DrawControl
 		}
 
 		/// <summary>
-		/// Builds the hit-test region once and keeps it until Invalidate: the line widened into
-		/// the outline a 7-pixel pen would stroke.
+		/// Builds the hit-test objects once and keeps them until Invalidate: the line as a path
+		/// and, as the region, the 7-pixel band a pen of that width would stroke. The band is
+		/// built here rather than by GraphicsPath.Widen, which libgdiplus (Mono) does not do.
 		/// </summary>
 		protected virtual void CreateObjects()
 		{
@@ -112,8 +113,20 @@ namespace DrawControl
 			areaPath = new GraphicsPath();
 			areaPen = new Pen(Color.Black, 7);
 			areaPath.AddLine(_startPoint, _endPoint);
-			areaPath.Widen(areaPen);
-			areaRegion = new Region(areaPath);
+
+			// Half the pen width across the line, on either side of it
+			double length = Math.Sqrt(Math.Pow(_endPoint.X - _startPoint.X, 2) +
+				Math.Pow(_endPoint.Y - _startPoint.Y, 2));
+			float nx = length > 0 ? (float)((_startPoint.Y - _endPoint.Y) * 3.5 / length) : 3.5f;
+			float ny = length > 0 ? (float)((_endPoint.X - _startPoint.X) * 3.5 / length) : 3.5f;
+			GraphicsPath band = new GraphicsPath();
+			band.AddPolygon(new PointF[] {
+				new PointF(_startPoint.X + nx, _startPoint.Y + ny),
+				new PointF(_endPoint.X + nx, _endPoint.Y + ny),
+				new PointF(_endPoint.X - nx, _endPoint.Y - ny),
+				new PointF(_startPoint.X - nx, _startPoint.Y - ny) });
+			areaRegion = new Region(band);
+			band.Dispose();
 		}
 
 		/// <summary>
@@ -220,10 +233,14 @@ namespace DrawControl
 			return -1;
 		}
 
+		/// <summary>
+		/// A hit on the region or within half the pen width of the path; the second test finds a
+		/// subclass's path where GraphicsPath.Widen left it unwidened (Mono).
+		/// </summary>
 		internal override bool IsHitByPoint(Point point)
 		{
 			CreateObjects();
-			return areaRegion.IsVisible(point);
+			return areaRegion.IsVisible(point) || areaPath.IsOutlineVisible(point, areaPen);
 		}
 
 		internal override bool IsFullyInRectangle(Rectangle rectangle)
