@@ -2,7 +2,7 @@
  * The Text tool. A click on a text shape edits it; a click elsewhere inserts a new text there,
  * added and undoable, and edits that. Editing puts the shape's text box on the canvas over it,
  * with its text and font, and focuses it. The edit ends at the next click or when the box loses
- * focus: if the text changed, the shape takes it, the change is made undoable and sent on.
+ * focus or leaves the canvas (switching tools clears the canvas's controls): if the text changed, the shape takes it, the change is made undoable and sent on.
  */
 using System;
 using System.Collections;
@@ -68,6 +68,7 @@ namespace DrawControl
 			box.TextChanged += new EventHandler(FitBox);
 			box.LostFocus += new EventHandler(TextBox_LostFocus);
 			canvas.Controls.Add(box);
+			box.ParentChanged += new EventHandler(TextBox_LostFocus);
 			box.Focus();
 			box.SelectionStart = box.Text.Length;
 			canvas.Refresh();
@@ -96,6 +97,7 @@ namespace DrawControl
 			TextBox box = text.GetTextBox();
 			box.TextChanged -= new EventHandler(FitBox);
 			box.LostFocus -= new EventHandler(TextBox_LostFocus);
+			box.ParentChanged -= new EventHandler(TextBox_LostFocus);
 			editedText = null;
 			editCanvas.Controls.Remove(box);
 

@@ -91,6 +91,16 @@ namespace DrawControl.Tests
 			return Shapes[0];
 		}
 
+		// What a connected peer receives: a copy made by serialization
+		public static T Copy<T>(T value)
+		{
+			System.IO.MemoryStream stream = new System.IO.MemoryStream();
+			var formatter = new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+			formatter.Serialize(stream, value);
+			stream.Position = 0;
+			return (T)formatter.Deserialize(stream);
+		}
+
 		public void Key(Keys keys)
 		{
 			Canvas.OnKeyDown(Canvas, new KeyEventArgs(keys));
