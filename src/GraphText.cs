@@ -8,7 +8,6 @@
  */
 using System;
 using System.Drawing;
-using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Reflection;
 using System.Globalization;
@@ -184,7 +183,6 @@ namespace DrawControl
 
 		internal override void Draw(Canvas canvas, Graphics g)
 		{
-			g.SmoothingMode = SmoothingMode.AntiAlias;
 			Font font = GetFont();
 			TextRenderer.DrawText(g, text, font, GetResidentialRectangle(rectangle), penColor);
 			font.Dispose();

@@ -20,14 +20,17 @@ namespace DrawControl.Tests
 				peer.Canvas.Received(Host.Copy(change));
 			sender.Added.Clear();
 			sender.Changed.Clear();
-			string mine = "", theirs = "";
-			for (int i = 0; i < sender.Shapes.Count; i++)
-				mine += sender.Shapes[i].GetStamp() + " " + sender.Shapes[i].GetBounds() + " " +
-					sender.Shapes[i].GetPenColor().ToArgb() + " " + sender.Shapes[i].GetPenWidth() + "\n";
-			for (int i = 0; i < peer.Shapes.Count; i++)
-				theirs += peer.Shapes[i].GetStamp() + " " + peer.Shapes[i].GetBounds() + " " +
-					peer.Shapes[i].GetPenColor().ToArgb() + " " + peer.Shapes[i].GetPenWidth() + "\n";
-			Assert.Equal(mine, theirs);
+			Assert.Equal(State(sender), State(peer));
+		}
+
+		// Order, place, colour and width of every shape
+		private static string State(Host host)
+		{
+			string state = "";
+			for (int i = 0; i < host.Shapes.Count; i++)
+				state += host.Shapes[i].GetStamp() + " " + host.Shapes[i].GetBounds() + " " +
+					host.Shapes[i].GetPenColor().ToArgb() + " " + host.Shapes[i].GetPenWidth() + "\n";
+			return state;
 		}
 
 		private static ArrayList Last(Host host, Canvas.CommandType type)
