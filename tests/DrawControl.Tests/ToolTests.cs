@@ -24,6 +24,7 @@ namespace DrawControl.Tests
 					Assert.Equal(new Rectangle(20, 30, 100, 60), shape.GetBounds());
 					Assert.Equal(Color.Red, shape.GetPenColor());
 					Assert.Equal(3, shape.GetPenWidth());
+					Assert.True(shape.IsHitByPoint(new Point(70, 60)));
 					Assert.Equal(true, host.UndoEnabled);
 					host.Canvas.Undo();
 					Assert.Equal(0, host.Shapes.Count);
@@ -48,6 +49,13 @@ namespace DrawControl.Tests
 				Assert.True(curve.IsHitByPoint(new Point(55, 56)));
 				Assert.True(curve.IsHitByPoint(new Point(150, 57)));
 				Assert.False(curve.IsHitByPoint(new Point(100, 200)));
+
+				host.Tool(Canvas.UtilType.Selection);
+				host.Drag(55, 55, 65, 75);
+				Assert.Equal(new Point(20, 30), curve.GetStartPoint());
+				host.Canvas.Undo();
+				Assert.Equal(new Point(10, 10), curve.GetStartPoint());
+				host.Tool(Canvas.UtilType.FreeHand);
 
 				host.Click(300, 200);
 				Assert.Equal(2, ((GraphFreeHand)host.Shapes[0]).GetPen().Count);
