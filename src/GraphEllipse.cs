@@ -74,7 +74,7 @@ namespace DrawControl
 		
 		internal override void Draw(Canvas canvas, Graphics g)
 		{
-			// The ellipse is inscribed in the rectangle GetRectangleAfterErase returns and stroked
+			// The ellipse is inscribed in the rectangle GetResidentialRectangle returns and stroked
 			// in the shape's own colour and width.
 			Pen pen = new Pen(penColor, penWidth);
 			g.DrawEllipse(pen, GetResidentialRectangle(rectangle));

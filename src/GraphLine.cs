@@ -114,11 +114,12 @@ namespace DrawControl
 			areaPen = new Pen(Color.Black, 7);
 			areaPath.AddLine(_startPoint, _endPoint);
 
-			// Half the pen width across the line, on either side of it
+			// Half the pen width across the line, on either side of it; a line of zero length has
+			// no band
 			double length = Math.Sqrt(Math.Pow(_endPoint.X - _startPoint.X, 2) +
 				Math.Pow(_endPoint.Y - _startPoint.Y, 2));
-			float nx = length > 0 ? (float)((_startPoint.Y - _endPoint.Y) * 3.5 / length) : 3.5f;
-			float ny = length > 0 ? (float)((_endPoint.X - _startPoint.X) * 3.5 / length) : 3.5f;
+			float nx = length > 0 ? (float)((_startPoint.Y - _endPoint.Y) * 3.5 / length) : 0;
+			float ny = length > 0 ? (float)((_endPoint.X - _startPoint.X) * 3.5 / length) : 0;
 			GraphicsPath band = new GraphicsPath();
 			band.AddPolygon(new PointF[] {
 				new PointF(_startPoint.X + nx, _startPoint.Y + ny),
