@@ -486,6 +486,7 @@ namespace DrawControl
 
 		private void Canvas_MouseDown(Object e,MouseEventArgs o)
 		{
+			if (!ContainsFocus) Focus();
 			if (o.Button == MouseButtons.Left)
 			{
 				previousCursorClip = Cursor.Clip;

@@ -70,6 +70,9 @@ namespace DrawControl.Tests
 				text.GetTextBox().Text = "Bye";
 				host.Tool(Canvas.UtilType.Selection);
 				Assert.Equal("Bye", text.GetText());
+				// A click gives the canvas back the keyboard focus for its keys
+				host.Click(300, 250);
+				Assert.True(host.Canvas.ContainsFocus);
 			}
 		}
 
