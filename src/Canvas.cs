@@ -463,13 +463,17 @@ namespace DrawControl
 					graphics.DrawPath(pen, path);
 					
 					this.Region = new Region(path);
+					pen.Dispose();
+					path.Dispose();
 				}
 				
 				if(drawBitmap)
 				{
 					drawing = new Bitmap(this.Width ,this.Height );				
 					Graphics temp = Graphics.FromImage(drawing);				
-					temp.FillRectangle(new System.Drawing.SolidBrush(this.BackColor), this.ClientRectangle);			
+					SolidBrush backBrush = new System.Drawing.SolidBrush(this.BackColor);
+					temp.FillRectangle(backBrush, this.ClientRectangle);			
+					backBrush.Dispose();
 					
 					if(backgroundImage != null)
 						temp.DrawImage(backgroundImage, 0, 0, backgroundImage.Width, backgroundImage.Height);
@@ -547,17 +551,17 @@ namespace DrawControl
 				for(i2 = 0; i2 < list.Count; ++i2)
 				{
 
-					flagType5 = list[i2] is GraphPointer ? true : false;
-					if(!flagType5)
+					flagType5 |= list[i2] is GraphPointer ? true : false;
+					if(!(list[i2] is GraphPointer))
 					{
-						flagType4 = list[i2] is GraphPicture ? true : false;
-						if(!flagType4)
+						flagType4 |= list[i2] is GraphPicture ? true : false;
+						if(!(list[i2] is GraphPicture))
 						{
 							flagType1 = list[i2] is GraphText ? true : false;
-							flagType2 = flagType1;
+							flagType2 |= flagType1;
 							if(! flagType1)
 							{
-								flagType3 = list[i2] is GraphLine
+								flagType3 |= list[i2] is GraphLine
 									|| list[i2] is GraphArrow
 									|| list[i2] is GraphRectangle
 									|| list[i2] is GraphEllipse
@@ -742,6 +746,7 @@ namespace DrawControl
 				ProcessReceivedResizeArrayList(temp1);
 				resizedGraph=undoResizedGraph;
 				SendResizeMessage();
+				resizedGraph=null;
 			}
 			else if(this.undoMovedGraphs != null)
 			{
@@ -749,6 +754,7 @@ namespace DrawControl
 				ProcessReceivedMoveArrayList(temp2);
 				movedGraphs=undoMovedGraphs;
 				SendMoveMessage();
+				movedGraphs=null;
 			}
 			else if(this.undoDeletedGraphs != null) 
 			{
@@ -1190,6 +1196,7 @@ namespace DrawControl
 						graphList.UnselectAll(this);
 						setUndoMembersNull();
 						undoPastedStamps=new ArrayList();
+						SetUndoStatus(true);
 					}
 					GraphBase gb;
 					ArrayList collectionOfPastedGraphBases = new ArrayList();

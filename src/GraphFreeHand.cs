@@ -296,12 +296,12 @@ namespace DrawControl
 		
 		internal override void Move(int xOffset, int yOffset)
 		{
-			// Re-seeds the left-top corner from the first point and the right-bottom corner from
-			// (0,0); the loop then widens both with every moved point.
+			// Re-seeds both corners from the moved first point; the loop then widens both with
+			// every moved point.
 			if (_pen.Count > 0)
 			{
-				leftTopPoint = (Point)_pen[0];
-				rightBottomPoint = Point.Empty;
+				leftTopPoint = new Point(((Point)_pen[0]).X + xOffset, ((Point)_pen[0]).Y + yOffset);
+				rightBottomPoint = leftTopPoint;
 			}
 			// Moves a copy of the list, so that a copy made by Clone (Undo's) keeps its points
 			_pen = new ArrayList(_pen);
