@@ -379,7 +379,6 @@ namespace DrawControl
 				if (!invoked)
 				{
 					object[] param = new Object[1];
-					param[0] = new Boolean();
 					param[0] = true;
 					BeginInvoke(new UpdateHandler(this.ProcessClipboardChanged), param);
 					return;
@@ -768,7 +767,7 @@ namespace DrawControl
 						GraphText gt = (GraphText)gb;
 						gt.GetTextBox().Text = gt.GetText();
 						gt.FitToText(this);
-						this.GraphList.Insert((GraphBase)gt, index);
+						this.GraphList.Insert(gt, index);
 						setGraphChangedMessage(gb, index);
 					}
 					else
@@ -845,9 +844,7 @@ namespace DrawControl
 				{
 					ArrayList temp3 = new ArrayList();
 					temp3.Add(temp1[i]);
-					System.Drawing.FontStyle fS = System.Drawing.FontStyle.Regular;
-				
-					fS = ParseFontStyle(temp2[i].ToString()) ;
+					System.Drawing.FontStyle fS = ParseFontStyle(temp2[i].ToString());
 
 					setFontStyleHandler(temp3, fS);
 					SendFontStyleMessage(temp3, fS);
@@ -862,7 +859,6 @@ namespace DrawControl
 			}
 			else if(this.undoBackground != null)
 			{
-				BackgroundEnumeration temp = (BackgroundEnumeration)undoBackground[0];
 				Image temp1 = (Image)undoBackground[1];
 				SetBackgroundImage(temp1, false, true);
 			}
@@ -888,8 +884,6 @@ namespace DrawControl
 					int index = int.Parse(tempGraphBase[1].ToString());
 					GraphBase gb = graphList.GetObjectById(Stamp).Clone();
 					graphList.Remove(Stamp);
-					ArrayList temp = new ArrayList();
-					temp.Add(Stamp);
 					graphList.Insert(gb, index);
 				}
 				if(undoSendToBack.Count > 0) setGraphChangedMessage(undoSendToBack);
@@ -903,8 +897,6 @@ namespace DrawControl
 					int index = int.Parse(tempGraphBase[1].ToString());
 					GraphBase gb = graphList.GetObjectById(Stamp).Clone();
 					graphList.Remove(Stamp);
-					ArrayList temp = new ArrayList();
-					temp.Add(Stamp);
 					graphList.Insert(gb, index);
 				}
 				if(undoBringToFront.Count > 0)
@@ -979,8 +971,6 @@ namespace DrawControl
 				{
 					backgroundImage = image;
 				}
-
-				Bitmap tmp = new Bitmap(backgroundImage, new Size(image.Height, image.Width));
 
 				if (send) SetBackgroundImageHandler(BackgroundEnumeration.Change, backgroundImage);
 				
@@ -1067,8 +1057,7 @@ namespace DrawControl
 			graphList.Insert(gp);
 			graphList.Select(gp.GetStamp());
 
-			GraphBase tempgp = (GraphBase) gp;
-			setGraphChangedMessage(tempgp);
+			setGraphChangedMessage(gp);
 
 			if (connected)
 			{
@@ -1088,7 +1077,6 @@ namespace DrawControl
 			if ( !invoked )
 			{
 				object[] param = new Object[1];
-				param[0] = new Boolean();
 				param[0] = true;
 				BeginInvoke(new UpdateHandler(this.ProcessCutToClipboard), param);
 				return;
@@ -1143,7 +1131,6 @@ namespace DrawControl
 			if (!invoked)
 			{
 				object[] param = new Object[1];
-				param[0] = new Boolean();
 				param[0] = true;
 				BeginInvoke(new UpdateHandler(this.ProcessCopyToClipboard), param);
 				return;
@@ -1179,7 +1166,6 @@ namespace DrawControl
 			if (!invoked)
 			{
 				object[] param = new Object[1];
-				param[0] = new Boolean();
 				param[0] = true;
 				BeginInvoke(new UpdateHandler(this.ProcessPasteFromClipboard), param);
 				return;
@@ -1203,7 +1189,6 @@ namespace DrawControl
 
 					r = this.ClientRectangle;
 					int minX = r.Right;
-					r = this.ClientRectangle;
 					int minY = r.Bottom;
 					int maxX=0,maxY=0;
 					int i;
@@ -1216,25 +1201,18 @@ namespace DrawControl
 						r = gb.GetBounds();
 						if (r.X < minX)
 						{
-							r = gb.GetBounds();
 							minX = r.X;
 						}
-						r = gb.GetBounds();
 						if (r.Y < minY)
 						{
-							r = gb.GetBounds();
 							minY = r.Y;
 						}
-						r = gb.GetBounds();
 						if (r.Right > maxX)
 						{
-							r = gb.GetBounds();
 							maxX = r.Right;
 						}
-						r = gb.GetBounds();
 						if (r.Bottom > maxY)
 						{
-							r = gb.GetBounds();
 							maxY = r.Bottom;
 						}
 					}
@@ -1631,13 +1609,12 @@ namespace DrawControl
 				GraphText gt = (GraphText)e;
 				gt.GetTextBox().Text = gt.GetText();
 				gt.FitToText(this);
-				this.GraphList.Insert((GraphBase)gt);
+				this.GraphList.Insert(gt);
 			}
 			else
 			{
 				this.GraphList.Insert(e);
-				System.Drawing.Rectangle tempRec = e.GetDrawingArea(this);
-				this.Invalidate(tempRec);
+				this.Invalidate(e.GetDrawingArea(this));
 			}
 			setGraphChangedMessage(e);
 		}
@@ -2089,17 +2066,16 @@ namespace DrawControl
 					return;
 				}
 
-				GraphBase temp = gb.Clone();
 				if(gbPoint.X > this.maxRight) 
 				{
 					this.maxRight=gbPoint.X;
-					this.rightmostGraph=temp.GetStamp();
+					this.rightmostGraph=gb.GetStamp();
 				}
 				
 				if(gbPoint.Y > this.maxBottom) 
 				{
 					this.maxBottom=gbPoint.Y;
-					this.bottommostGraph=temp.GetStamp();
+					this.bottommostGraph=gb.GetStamp();
 				}
 				try
 				{
