@@ -413,26 +413,26 @@ namespace DrawControl
 			ControlPaint.DrawFocusRectangle(e,focusRectangle,Color.White,Color.Transparent);
 		}
 
-		private void Canvas_Resize(Object e,System.EventArgs o)
+		private void Canvas_Resize(object sender, System.EventArgs e)
 		{
 			this.Refresh();
 		}
 
-		private void Canvas_Paint(Object e,PaintEventArgs o)
+		private void Canvas_Paint(object sender, PaintEventArgs e)
 		{
 			if(ownerType!=OwnerType.WhiteboardService)
 			{
 				SolidBrush backgroundBrush = new SolidBrush(System.Drawing.Color.Transparent);
-				o.Graphics.FillRectangle(backgroundBrush, this.ClientRectangle);			
+				e.Graphics.FillRectangle(backgroundBrush, this.ClientRectangle);			
 
 				if(backgroundImage != null)
-					o.Graphics.DrawImage(backgroundImage, o.ClipRectangle, o.ClipRectangle, GraphicsUnit.Pixel);
+					e.Graphics.DrawImage(backgroundImage, e.ClipRectangle, e.ClipRectangle, GraphicsUnit.Pixel);
 			
 				
 				if(graphList != null)
-					graphList.Draw(this,o.Graphics);
+					graphList.Draw(this,e.Graphics);
 
-				DrawFocusRectangle(o.Graphics);
+				DrawFocusRectangle(e.Graphics);
 
 				backgroundBrush.Dispose();
 
@@ -445,7 +445,7 @@ namespace DrawControl
 					float ownerWidth = this.Size.Width;
 					float ownerHeight = this.Size.Height;
 
-					Graphics graphics = o.Graphics;
+					Graphics graphics = e.Graphics;
 				
 					graphics.SmoothingMode = SmoothingMode.HighSpeed ;
 
@@ -487,41 +487,41 @@ namespace DrawControl
 			}
 		}
 
-		private void Canvas_MouseDown(Object e,MouseEventArgs o)
+		private void Canvas_MouseDown(object sender, MouseEventArgs e)
 		{
 			if (!ContainsFocus) Focus();
-			if (o.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
 				previousCursorClip = Cursor.Clip;
 				Cursor.Clip = ownerBounds;
-				utils[(int)activeUtil].OnMouseDown(this, o);
+				utils[(int)activeUtil].OnMouseDown(this, e);
 			}
-			if (o.Button == MouseButtons.Right && ownerType==OwnerType.Whiteboard)
+			if (e.Button == MouseButtons.Right && ownerType==OwnerType.Whiteboard)
 			{
-				Point point = new Point(o.X,o.Y);
+				Point point = new Point(e.X,e.Y);
 				rightClickPoint = point;
 				rightMouseDown = true;
 				ShowContextMenu(GetContextMenuType(point),point);
 			}
 		}
 
-		private int GetContextMenuType(Point e)
+		private int GetContextMenuType(Point point)
 		{
 			GraphList list;
 			int i;
-			GraphBase lowerBase;
-			bool rv = false;
+			GraphBase topmostHit;
+			bool hit = false;
 
-			lowerBase = null;
+			topmostHit = null;
 			list = new GraphList();
 			for(i = 0; i < graphList.Count; ++i)
 			{
-				if((graphList[i].GetHandleNumberForPoint(e)) == 0)
+				if((graphList[i].GetHandleNumberForPoint(point)) == 0)
 				{
-					rv = true;
-					if(lowerBase == null)
+					hit = true;
+					if(topmostHit == null)
 					{
-						lowerBase = graphList[i];
+						topmostHit = graphList[i];
 					}
 					if(graphList[i].IsSelected())
 					{
@@ -529,62 +529,62 @@ namespace DrawControl
 					}
 				}
 
-				if(rv && list.Count == 0)
+				if(hit && list.Count == 0)
 				{
 					graphList.UnselectAll(this);
-					lowerBase.SetSelected(true);
+					topmostHit.SetSelected(true);
 					Refresh();
-					list.Insert(lowerBase);
+					list.Insert(topmostHit);
 				}
 			}
 
-			if((list.Count > 0) && (rv == true))
+			if((list.Count > 0) && hit)
 			{
 				int i2; 
-				bool  flagType1, flagType2, flagType3; 
-				bool flagType4 = false; 
-				bool flagType5 = false;
+				bool  isText, hasText, hasShape; 
+				bool hasPicture = false; 
+				bool hasPointer = false;
 
-				flagType2 = false; 
-				flagType3 = false;
+				hasText = false; 
+				hasShape = false;
 				for(i2 = 0; i2 < list.Count; ++i2)
 				{
 
-					flagType5 |= list[i2] is GraphPointer ? true : false;
+					hasPointer |= list[i2] is GraphPointer;
 					if(!(list[i2] is GraphPointer))
 					{
-						flagType4 |= list[i2] is GraphPicture ? true : false;
+						hasPicture |= list[i2] is GraphPicture;
 						if(!(list[i2] is GraphPicture))
 						{
-							flagType1 = list[i2] is GraphText ? true : false;
-							flagType2 |= flagType1;
-							if(! flagType1)
+							isText = list[i2] is GraphText;
+							hasText |= isText;
+							if(! isText)
 							{
-								flagType3 |= list[i2] is GraphLine
+								hasShape |= list[i2] is GraphLine
 									|| list[i2] is GraphArrow
 									|| list[i2] is GraphRectangle
 									|| list[i2] is GraphEllipse
-									|| list[i2] is GraphFreeHand ? true : false;
+									|| list[i2] is GraphFreeHand;
 							}
 						}
 					}
 				}
-				if(flagType4)
+				if(hasPicture)
 				{
 					return 1;
 				}
-				if(flagType5)
+				if(hasPointer)
 				{
-					if(!(flagType2
-						||flagType3))
+					if(!(hasText
+						||hasShape))
 					{
 						return 2;
 					}
 					return 1;
 				}
-				if(flagType2)
+				if(hasText)
 				{
-					if(!flagType3)
+					if(!hasShape)
 					{
 						return 3;
 					}
@@ -598,28 +598,28 @@ namespace DrawControl
 			return 0;
 		}
 
-		private void Canvas_MouseMove(Object e,MouseEventArgs o)
+		private void Canvas_MouseMove(object sender, MouseEventArgs e)
 		{
-			if (o.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
-				utils[(int)activeUtil].OnMouseMove(this, o);
+				utils[(int)activeUtil].OnMouseMove(this, e);
 			}
 	
 			else
 			{ 
-				if(o.Button== MouseButtons.None)
+				if(e.Button== MouseButtons.None)
 				{
-					utils[(int)activeUtil].OnMouseMove(this, o); 
+					utils[(int)activeUtil].OnMouseMove(this, e); 
 				}
 			}
 		}
 
-		private void Canvas_MouseUp(Object e,MouseEventArgs o)
+		private void Canvas_MouseUp(object sender, MouseEventArgs e)
 		{
-			if (o.Button == MouseButtons.Left)
+			if (e.Button == MouseButtons.Left)
 			{
 				Cursor.Clip = previousCursorClip;
-				utils[(int)activeUtil].OnMouseUp(this, o);
+				utils[(int)activeUtil].OnMouseUp(this, e);
 
 				if (movedGraphs != null)
 				{	
@@ -654,41 +654,41 @@ namespace DrawControl
 			}
 		}
 
-		private void Canvas_DoubleClick(Object e,EventArgs o)
+		private void Canvas_DoubleClick(object sender, EventArgs e)
 		{
-			utils[(int)activeUtil].OnDoubleClick(this, o);
+			utils[(int)activeUtil].OnDoubleClick(this, e);
 		}
 
-		private void Canvas_KeyDown(Object e,System.Windows.Forms.KeyEventArgs o)
+		private void Canvas_KeyDown(object sender, System.Windows.Forms.KeyEventArgs e)
 		{
-			if (o.KeyCode == Keys.Delete)
+			if (e.KeyCode == Keys.Delete)
 			{
 				DeleteSelected();
 				Refresh();
-				o.Handled = true;
+				e.Handled = true;
 			}
-			else if (o.Control && o.KeyCode == Keys.A)
+			else if (e.Control && e.KeyCode == Keys.A)
 			{
 				graphList.SelectAll();
 				Refresh();
-				o.Handled = true;
+				e.Handled = true;
 			}
-			else if (o.Control && o.KeyCode == Keys.X)
+			else if (e.Control && e.KeyCode == Keys.X)
 			{
 				CutToClipboard();
-				o.Handled = true;
+				e.Handled = true;
 			}
-			else if (o.Control && o.KeyCode == Keys.C)
+			else if (e.Control && e.KeyCode == Keys.C)
 			{
 				CopyToClipboard();
-				o.Handled = true;
+				e.Handled = true;
 			}
-			else if (o.Control && o.KeyCode == Keys.V)
+			else if (e.Control && e.KeyCode == Keys.V)
 			{
 				PasteFromClipboard();
-				o.Handled = true;
+				e.Handled = true;
 			}
-			else if (o.Control && o.KeyCode == Keys.Z && undoStatus && ownerType==OwnerType.Whiteboard)
+			else if (e.Control && e.KeyCode == Keys.Z && undoStatus && ownerType==OwnerType.Whiteboard)
 			{
 				Undo();
 			}
