@@ -167,9 +167,6 @@ namespace DrawControl
 
 			areaPath = new GraphicsPath();
 			IEnumerator myEnumerator;
-			Point e;
-			int startX = 0;
-			int startY = 0;
 
 			// Progressive line width 7, so it will be broder than tall drawed
 			// curve with line witdh "penWidth" to receive mo exact result
@@ -180,13 +177,7 @@ namespace DrawControl
 			// of it.
 			if (_pen.Count == 2) // pen = 2 points , one line command only
 			{
-				IEnumerator myEnumeratorLineStart = _pen.GetEnumerator();
-				myEnumeratorLineStart.MoveNext();
-				e = (Point)myEnumeratorLineStart.Current;
-				int startlineX = e.X;
-				e = (Point)myEnumeratorLineStart.Current;
-				int startlineY = e.Y;
-				Point lineStart = new Point(startlineX, startlineY);
+				Point lineStart = (Point)_pen[0];
 				areaPath.AddRectangle(new Rectangle(lineStart.X, lineStart.Y,
 					penWidth, penWidth));
 				areaPath.Widen(areaPen);
@@ -198,23 +189,13 @@ namespace DrawControl
 				myEnumerator = _pen.GetEnumerator();
 				if (myEnumerator.MoveNext())
 				{
-					e = (Point)myEnumerator.Current;
-					startX = e.X;
-					e = (Point)myEnumerator.Current;
-					startY = e.Y;
-					points[0] = new Point(startX, startY);
+					points[0] = (Point)myEnumerator.Current;
 				}
 				int x = 1;
 				while (myEnumerator.MoveNext())
 				{
-					e = (Point)myEnumerator.Current;
-					int currX = e.X;
-					e = (Point)myEnumerator.Current;
-					int currY = e.Y;
-					points[x] = new Point(currX, currY);
+					points[x] = (Point)myEnumerator.Current;
 					x++;
-					startX = currX;
-					startY = currY;
 				}
 				// Tension 0 makes straight segments between the points; Flatten and then Widen
 				// turn them into a stroked outline 7 pixels wide, whatever penWidth is.
@@ -232,9 +213,6 @@ namespace DrawControl
 		internal override void Draw(Canvas canvas, Graphics g)
 		{
 			IEnumerator myEnumerator;
-			Point e;
-			int startX = 0;
-			int startY = 0;
 
 			g.SmoothingMode = SmoothingMode.HighQuality;
 
@@ -247,15 +225,8 @@ namespace DrawControl
 				// Custom area with "penWidth" manipulate click area to make
 				// possible to select it with non radically mouse moves
 				SolidBrush cArea = new SolidBrush(penColor);
-				IEnumerator myEnumeratorLineStart = _pen.GetEnumerator();
-				myEnumeratorLineStart.MoveNext();
-				e = (Point)myEnumeratorLineStart.Current;
-				int standartLineStartX = e.X;
-				e = (Point)myEnumeratorLineStart.Current;
-				int standartLineStartY = e.Y;
-				Point standartLineStart = new Point(standartLineStartX,
-					standartLineStartY);
-				g.FillRectangle(cArea, standartLineStart.X, standartLineStart.Y,
+				Point lineStart = (Point)_pen[0];
+				g.FillRectangle(cArea, lineStart.X, lineStart.Y,
 					penWidth, penWidth);
 				cArea.Dispose();
 				// Final linearea have regular width, not a progressive as in
@@ -270,23 +241,13 @@ namespace DrawControl
 			myEnumerator = _pen.GetEnumerator();
 			if (myEnumerator.MoveNext())
 			{
-				e = (Point)myEnumerator.Current;
-				startX = e.X;
-				e = (Point)myEnumerator.Current;
-				startY = e.Y;
-				points[0] = new Point(startX, startY);
+				points[0] = (Point)myEnumerator.Current;
 			}
 			int x = 1;
 			while (myEnumerator.MoveNext())
 			{
-				e = (Point)myEnumerator.Current;
-				int currX = e.X;
-				e = (Point)myEnumerator.Current;
-				int currY = e.Y;
-				points[x] = new Point(currX, currY);
+				points[x] = (Point)myEnumerator.Current;
 				x++;
-				startX = currX;
-				startY = currY;
 			}
 			// Tension 0 draws straight segments, the same shape CreateObjects uses for hit
 			// testing.
