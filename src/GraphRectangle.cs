@@ -2,7 +2,7 @@
  * Gives a shape a bounding Rectangle and implements GraphBase behaviour on it: an outline, moving,
  * resizing through eight handles, hit testing and serialization. During a resize the stored width
  * or height may become negative. GetResidentialRectangle swaps corners to produce a positive-size
- * rectangle, Normalize writes that result back, and drawing and the selection frame use the
+ * rectangle, Transform writes that result back, and drawing and the selection frame use the
  * normalized form. GraphPicture and GraphPointer reuse the bounds, handles and hit testing, and
  * change only drawing and their extra serialized fields. Saving writes four ints under keys built
  * with an order number, followed by the base-class data.
@@ -92,7 +92,7 @@ namespace DrawControl
 		#region internal methods
 		internal override int HandleCount
 		{
-			// Handles are numbered 1 to 8, which is the range GetCurrentHandle scans.
+			// Handles are numbered 1 to 8, which is the range GetHandleNumberForPoint scans.
 			get { return 8; }
 		}
 
@@ -107,7 +107,7 @@ namespace DrawControl
 		/// <param name="height">Высота прямоугольника</param>
 		protected void SetRectangle(int x, int y, int width, int height)
 		{
-			// Stores the values without normalizing them, so a negative size stays until Normalize
+			// Stores the values without normalizing them, so a negative size stays until Transform
 			// runs.
 			rectangle.X = x;
 			rectangle.Y = y;
@@ -156,7 +156,7 @@ namespace DrawControl
 			return GraphRectangle.GetResidentialRectangle(p1.X, p1.Y, p2.X, p2.Y);
 		}
 	
-		/// <summary> ResidentialRectangle - конструктор пережерживающего прямоугольника с
+		/// <summary> GetResidentialRectangle - конструктор пережерживающего прямоугольника с
 		/// возможностью его нормализации.
 		/// </summary>
 		/// <param name="r">Пережерживающий прямоугольник.</param>
@@ -171,7 +171,7 @@ namespace DrawControl
 		#endregion static methods
 
 		
-		/// <summary> DrawGraph - метод, для отображения выделенного прямоугольника на 
+		/// <summary> Draw - метод, для отображения выделенного прямоугольника на 
 		/// указанной поверхности.
 		/// </summary>
 		/// <param name="graphics">graphics - объект класса Graphics на цель вывода картинки.
@@ -180,13 +180,13 @@ namespace DrawControl
 		{
 			// A new Pen is made on each call from the current colour and width and is disposed
 			// right after drawing.
-			Pen p = new Pen(this.penColor, (float)(this.penWidth));
+			Pen p = new Pen(this.penColor, this.penWidth);
 			graphics.DrawRectangle(p, GetResidentialRectangle(this.rectangle));
 			p.Dispose();
 		}
 
 
-		/// <summary> Shift - метод, который перемещает прямоугольник на указанное 
+		/// <summary> Move - метод, который перемещает прямоугольник на указанное 
 		/// расстояние.
 		/// </summary>
 		/// <param name="dx">Координата смещения по x.</param>
@@ -207,7 +207,7 @@ namespace DrawControl
 			this.rectangle.Height = height;
 		}
 
-		/// <summary> GetHandlePoint - метод, возвращающий координаты точки 
+		/// <summary> GetHandle - метод, возвращающий координаты точки 
 		/// на прямоугольнике, где располагается указанный handle.
 		/// </summary>
 		/// <param name="handleNumber">Порядковый номер привязки, согласно статическому
@@ -277,7 +277,7 @@ namespace DrawControl
 			return new Point(x, y);
 		}
 
-		/// <summary> MoveHandleTo - метод, перемещает handle в новую точку. Функция GetHandlePoint
+		/// <summary> SetHandle - метод, перемещает handle в новую точку. Функция GetHandle
 		/// является обратной для этой функции</summary>
 		/// <param name="point">Новые координаты handle привязки.</param>
 		/// <param name="handleNumber">Порядковый номер handle привязки, согласно статическому
@@ -344,7 +344,7 @@ namespace DrawControl
 			SetRectangle(left, top, right - left, bottom - top);
 		}
 
-		/// <summary> GetPosition - этот метод отвечает на вопрос, какой размер и
+		/// <summary> GetBounds - этот метод отвечает на вопрос, какой размер и
 		/// координаты имеет выделенный прямоугольник.
 		/// </summary>
 		/// <returns> Метод возвращает информацию о выделенном прямоугольнике.</returns>
@@ -354,7 +354,7 @@ namespace DrawControl
 			return this.rectangle;
 		}
 			
-		/// <summary> GetSelectionRectangle - метод отвечает за нормализацию выделенного прямоугольника.
+		/// <summary> GetDrawingArea - метод отвечает за нормализацию выделенного прямоугольника.
 		/// </summary>
 		/// <returns> Метод возвращает пережерживающий прямоугольник.</returns>
 		internal override Rectangle GetDrawingArea(Canvas canvas)
@@ -387,7 +387,7 @@ namespace DrawControl
 		}
 
 
-		/// <summary> GetCurrentHandle - этот метод отвечает на вопрос на каком привязке возможно выполнить 
+		/// <summary> GetHandleNumberForPoint - этот метод отвечает на вопрос на каком привязке возможно выполнить 
 		/// действия, такие как удаление, перемещение.
 		/// </summary>
 		/// <param name="point">Координаты прямоугольника по которым мы орпределяем, можно ли совершить над привязкой
@@ -412,7 +412,7 @@ namespace DrawControl
 				return -1;
 		}
 
-		/// <summary> HitTest - метод для нажатия на фигуру, которая была указана.
+		/// <summary> IsHitByPoint - метод для нажатия на фигуру, которая была указана.
 		/// </summary>
 		/// <param name="point">Точка, в которую мы хотим нажать.</param>
 		/// <returns> Метод возвращает true - если прямоугольник полностью или 
@@ -423,7 +423,7 @@ namespace DrawControl
 			return this.rectangle.Contains(point);
 		}
 
-		/// <summary> HitTestRectangle - метод для нажатия на фигуру, которая была указана.
+		/// <summary> IsFullyInRectangle - метод для нажатия на фигуру, которая была указана.
 		/// Происходит проверка шкрабления курсора над фигурой.
 		/// </summary>
 		/// <param name="rectangle">Прямоугольник, который указывает, где пользователь 
@@ -437,7 +437,7 @@ namespace DrawControl
 			return this.rectangle.IntersectsWith(rectangle);
 		}
 
-		/// <summary> Normalize - метод реализующий нормализацию прямоугольника. Если ширина и 
+		/// <summary> Transform - метод реализующий нормализацию прямоугольника. Если ширина и 
 		/// высота прямоугольника меньше нуля.
 		/// </summary>
 		internal override void Transform()
