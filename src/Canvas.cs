@@ -1452,115 +1452,115 @@ namespace DrawControl
 			}
 		}
 
-		internal void SendPointerImageMessage(System.Collections.ArrayList e,Image o)
+		internal void SendPointerImageMessage(System.Collections.ArrayList stamps, Image image)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.Pointer);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamps);
+				bigList.Add(image);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.Pointer.ToString());
 			}
 		}
 
-		internal void SendColorMessage(System.Collections.ArrayList e, Color o)
+		internal void SendColorMessage(System.Collections.ArrayList stamps, Color color)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.GraphColor);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamps);
+				bigList.Add(color);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.GraphColor.ToString());
 			}
 		}
 
-		internal void SendWidthMessage(System.Collections.ArrayList e,int o)
+		internal void SendWidthMessage(System.Collections.ArrayList stamps, int width)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.GraphWidth);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamps);
+				bigList.Add(width);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.GraphWidth.ToString());
 			}
 		}
-		internal void SendTextMessage(Guid e, string o)
+		internal void SendTextMessage(Guid stamp, string text)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.Text);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamp);
+				bigList.Add(text);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.Text.ToString());
 			}
 		}
 
-		internal void SendFontFamilyMessage(System.Collections.ArrayList e,FontFamily o)
+		internal void SendFontFamilyMessage(System.Collections.ArrayList stamps, FontFamily family)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.FontFamily);
-				bigList.Add(e);
-				bigList.Add(o.Name);
+				bigList.Add(stamps);
+				bigList.Add(family.Name);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.FontFamily.ToString());
 			}
 		}
 	
-		internal void SendFontSizeMessage(System.Collections.ArrayList e,float o)
+		internal void SendFontSizeMessage(System.Collections.ArrayList stamps, float size)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.FontSize);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamps);
+				bigList.Add(size);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.FontSize.ToString());
 			}
 		}
 
-		internal void SendFontStyleMessage(System.Collections.ArrayList e,FontStyle o)
+		internal void SendFontStyleMessage(System.Collections.ArrayList stamps, FontStyle style)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.FontStyle);
-				bigList.Add(e);
-				bigList.Add(o);
+				bigList.Add(stamps);
+				bigList.Add(style);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.FontStyle.ToString());
 			}
 		}
 
-		internal void SendBringToFrontMessage(System.Collections.ArrayList e)
+		internal void SendBringToFrontMessage(System.Collections.ArrayList stamps)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.BringToFront);
-				bigList.Add(e);
+				bigList.Add(stamps);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.BringToFront.ToString());
 			}
 		}
 
-		internal void SendSendToBackMessage(System.Collections.ArrayList e)
+		internal void SendSendToBackMessage(System.Collections.ArrayList stamps)
 		{
 			if(connected)
 			{
 				ArrayList bigList = new ArrayList();
 				bigList.Add(CommandType.SendToBack);
-				bigList.Add(e);
+				bigList.Add(stamps);
 				GraphChanged(bigList);
 				System.Console.WriteLine(c.ba(-1461419655) + CommandType.SendToBack.ToString());
 			}
@@ -1602,21 +1602,21 @@ namespace DrawControl
 			}
 		}
 
-		internal void AddGraph(GraphBase e)
+		internal void AddGraph(GraphBase graph)
 		{
-			if (e is GraphText)
+			if (graph is GraphText)
 			{
-				GraphText gt = (GraphText)e;
+				GraphText gt = (GraphText)graph;
 				gt.GetTextBox().Text = gt.GetText();
 				gt.FitToText(this);
 				this.GraphList.Insert(gt);
 			}
 			else
 			{
-				this.GraphList.Insert(e);
-				this.Invalidate(e.GetDrawingArea(this));
+				this.GraphList.Insert(graph);
+				this.Invalidate(graph.GetDrawingArea(this));
 			}
-			setGraphChangedMessage(e);
+			setGraphChangedMessage(graph);
 		}
 
 		private void receivedArrayList(System.Collections.ArrayList group)
@@ -1769,24 +1769,24 @@ namespace DrawControl
 			}
 		}
 
-		private System.Drawing.FontStyle ParseFontStyle(string e)
+		private System.Drawing.FontStyle ParseFontStyle(string name)
 		{
 			System.Drawing.FontStyle rv = System.Drawing.FontStyle.Regular;
-			if(!(e==c.ba(-1461419631)))
+			if(!(name==c.ba(-1461419631)))
 			{
-				if(e==c.ba(-1461419645))
+				if(name==c.ba(-1461419645))
 				{
 					rv = System.Drawing.FontStyle.Bold;
 				}
-				else if(e==c.ba(-1461419634))
+				else if(name==c.ba(-1461419634))
 				{
 					rv = System.Drawing.FontStyle.Italic;
 				}
-				else if(e==c.ba(-1461419525))
+				else if(name==c.ba(-1461419525))
 				{
 					rv = System.Drawing.FontStyle.Underline;
 				}
-				else if(e==c.ba(-1461419541))
+				else if(name==c.ba(-1461419541))
 				{
 					rv = System.Drawing.FontStyle.Strikeout;
 				}
