@@ -66,17 +66,17 @@ namespace DrawControl
 		/// </summary>
 		internal int SelectionCount()
 		{
-			int visibleCounter = 0;
+			int selectedCount = 0;
 
 			foreach( GraphBase item in graphList)
 			{
 				if ( item.IsSelected() )
 				{
-					++visibleCounter;
+					++selectedCount;
 				}
 			}
 
-			return visibleCounter;
+			return selectedCount;
 		}
 
 		internal void Draw(Canvas canvas, Graphics graphics)
@@ -102,7 +102,7 @@ namespace DrawControl
 				if( index < 0 || index >= graphList.Count )
 					return null;
 				else
-					return ((GraphBase)(graphList[index]));
+					return (GraphBase)graphList[index];
 			}
 		}
 
@@ -112,18 +112,18 @@ namespace DrawControl
 		}
 
 		//return null if element not found.
-		internal GraphBase GetSelectedObject(int vc)
+		internal GraphBase GetSelectedObject(int position)
 		{
-			// j counts the selected items seen so far, and vc is a zero-based position among
-			// selected items in list order. Example: with items at indices 1 and 4 selected, vc 1
-			// returns the item at index 4 and vc 2 returns null.
+			// j counts the selected items seen so far, and position counts from zero among the
+			// selected items in list order. Example: with items at indices 1 and 4 selected,
+			// position 1 returns the item at index 4 and position 2 returns null.
 			int j = -1;
 			foreach( GraphBase item in graphList)
 			{
 				if ( item.IsSelected() )
 				{
 					++j;
-					if ( j == vc ) return item;
+					if ( j == position ) return item;
 				}
 			}
 			return null;
@@ -143,23 +143,23 @@ namespace DrawControl
 			return null;
 		}
 
-		internal void Insert(GraphBase gRectangle)
+		internal void Insert(GraphBase graph)
 		{
 			// New items go to index 0, which Draw paints last, so they appear over everything
 			// else.
-			graphList.Insert(0, gRectangle);
+			graphList.Insert(0, graph);
 		}
 
-		internal void Insert(GraphBase gRectangle, int pos)
+		internal void Insert(GraphBase graph, int pos)
 		{
-			graphList.Insert(pos, gRectangle);
+			graphList.Insert(pos, graph);
 		}
 
-		internal void Add(GraphBase gRectangle)
+		internal void Add(GraphBase graph)
 		{
 			// Appending puts the item at the end, which is painted first and so lies beneath all
 			// others.
-			graphList.Add(gRectangle);
+			graphList.Add(graph);
 		}
 
 		internal void SelectAll()
@@ -219,7 +219,7 @@ namespace DrawControl
 				if( ((GraphBase)graphList[i]).IsSelected() )
 				{
 					ArrayList undoItem = new ArrayList();
-					undoItem.Add((GraphBase)(graphList[i]));
+					undoItem.Add(graphList[i]);
 					undoItem.Add(i);
 					undoInfo.Add(undoItem);
 					idsToRemove.Add(((GraphBase)graphList[i]).GetStamp());
@@ -310,7 +310,7 @@ namespace DrawControl
 			}
 		}
 
-		internal void SetPenWidth(Canvas drawCanvas, int penWidthCounter)
+		internal void SetPenWidth(Canvas drawCanvas, int penWidth)
 		{
 			ArrayList listIds, undoInfo;
 			ArrayList penWidths = new ArrayList();
@@ -322,7 +322,7 @@ namespace DrawControl
 					// Same parallel layout as SetColor: each old pen width sits at the same
 					// position as its id.
 					penWidths.Add(gr.GetPenWidth());
-					gr.SetPenWidth(penWidthCounter);
+					gr.SetPenWidth(penWidth);
 					listIds.Add(gr.GetStamp());
 				}
 			}
@@ -334,11 +334,11 @@ namespace DrawControl
 				undoInfo.Add(penWidths);
 				drawCanvas.SetUndoWidths(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendWidthMessage(listIds, penWidthCounter);
+				drawCanvas.SendWidthMessage(listIds, penWidth);
 			}
 		}
 
-		internal void SetFontFamily(Canvas drawCanvas, FontFamily fontFamilyName)
+		internal void SetFontFamily(Canvas drawCanvas, FontFamily fontFamily)
 		{
 			ArrayList listIds, undoInfo;
 			ArrayList fontNames = new ArrayList();
@@ -351,7 +351,7 @@ namespace DrawControl
 				{
 					GraphText grt = (GraphText)gr;
 					fontNames.Add(grt.GetFontFamily());
-					grt.SetFontFamily(fontFamilyName);
+					grt.SetFontFamily(fontFamily);
 					listIds.Add(gr.GetStamp());
 				}
 			}
@@ -364,11 +364,11 @@ namespace DrawControl
 				undoInfo.Add(fontNames);
 				drawCanvas.SetUndoFontFamilies(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendFontFamilyMessage(listIds, fontFamilyName);
+				drawCanvas.SendFontFamilyMessage(listIds, fontFamily);
 			}
 		}
 
-		internal void SetFontSize(Canvas drawCanvas, float fontSizeCounter)
+		internal void SetFontSize(Canvas drawCanvas, float fontSize)
 		{
 			ArrayList listIds, undoInfo;
 			ArrayList fontSizes = new ArrayList();
@@ -379,7 +379,7 @@ namespace DrawControl
 				{
 					GraphText grt = (GraphText)gr;
 					fontSizes.Add(grt.GetFontSize());
-					grt.SetFontSize(fontSizeCounter);
+					grt.SetFontSize(fontSize);
 					listIds.Add(gr.GetStamp());
 				}
 			}
@@ -392,11 +392,11 @@ namespace DrawControl
 				undoInfo.Add(fontSizes);
 				drawCanvas.SetUndoFontSizes(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendFontSizeMessage(listIds, fontSizeCounter);
+				drawCanvas.SendFontSizeMessage(listIds, fontSize);
 			}
 		}
 
-		internal void SetFontStyle(Canvas drawCanvas, FontStyle fontStyleCounter)
+		internal void SetFontStyle(Canvas drawCanvas, FontStyle fontStyle)
 		{
 			ArrayList listIds, undoInfo;
 			ArrayList fontStyles = new ArrayList();
@@ -408,7 +408,7 @@ namespace DrawControl
 				{
 					GraphText grt = (GraphText)gr;
 					fontStyles.Add(grt.GetFontStyle());
-					grt.SetFontStyle(fontStyleCounter);
+					grt.SetFontStyle(fontStyle);
 					listIds.Add(grt.GetStamp());
 				}
 			}
@@ -420,7 +420,7 @@ namespace DrawControl
 				undoInfo.Add(fontStyles);
 				drawCanvas.SetUndoFontStyles(undoInfo);
 				drawCanvas.SetUndoStatus(true);
-				drawCanvas.SendFontStyleMessage(listIds, fontStyleCounter);
+				drawCanvas.SendFontStyleMessage(listIds, fontStyle);
 			}
 		}
 
@@ -456,13 +456,13 @@ namespace DrawControl
 		internal bool MoveSelectionToBack(Canvas drawCanvas)
 		{
 			int i;
-			ArrayList backwardedItemIndex;
+			ArrayList movedItems;
 			int j;
 			ArrayList undoInfo;
 
 			ArrayList undoMoveIndexes = new ArrayList();
 			ArrayList ids = new ArrayList();
-			backwardedItemIndex = new ArrayList();
+			movedItems = new ArrayList();
 			// Collects the selected items from the highest index down, removes them, and records
 			// an (id, old index) pair for each, highest index first.
 			for( i = graphList.Count - 1; i >= 0; i-- )
@@ -475,7 +475,7 @@ namespace DrawControl
 					undoInfo.Add(i);
 					undoMoveIndexes.Add(undoInfo);
 					ids.Add(gr.GetStamp());
-					backwardedItemIndex.Add((GraphBase)graphList[i]);
+					movedItems.Add(graphList[i]);
 					graphList.RemoveAt(i);
 				}
 			}
@@ -483,9 +483,9 @@ namespace DrawControl
 			// Inserting each item at 0 in the gathered order keeps the selected items at the start
 			// of the list in their original relative order. Example: [A,B,C,D] with B and D
 			// selected gathers [D,B]. Inserting D and then B gives [B,D,A,C].
-			for( j = 0; j < backwardedItemIndex.Count; j++ )
+			for( j = 0; j < movedItems.Count; j++ )
 			{
-				graphList.Insert(0, backwardedItemIndex[j]);
+				graphList.Insert(0, movedItems[j]);
 			}
 			if( ids.Count > 0 )
 			{
@@ -497,19 +497,19 @@ namespace DrawControl
 			// Refresh runs even when nothing moved; the return value tells the caller whether
 			// anything did.
 			drawCanvas.Refresh();
-			return backwardedItemIndex.Count > 0;
+			return movedItems.Count > 0;
 		}
 
 		internal bool MoveSelectionToFront(Canvas drawCanvas)
 		{
 			int i;
-			ArrayList forwardedItemIndex;
+			ArrayList movedItems;
 			int j;
 			ArrayList undoInfo;
 
 			ArrayList undoMoveIndexes = new ArrayList();
 			ArrayList ids = new ArrayList();
-			forwardedItemIndex = new ArrayList();
+			movedItems = new ArrayList();
 			for( i = graphList.Count - 1; i >= 0; i-- )
 			{
 				if( ((GraphBase)graphList[i]).IsSelected() )
@@ -520,7 +520,7 @@ namespace DrawControl
 					undoInfo.Add(i);
 					undoMoveIndexes.Add(undoInfo);
 					ids.Add(gr.GetStamp());
-					forwardedItemIndex.Add((GraphBase)graphList[i]);
+					movedItems.Add(graphList[i]);
 					graphList.RemoveAt(i);
 				}
 			}
@@ -528,9 +528,9 @@ namespace DrawControl
 			// Appending from the last gathered item backwards keeps the selected items' relative
 			// order at the end. Example: [A,B,C,D] with B and D selected gathers [D,B] and yields
 			// [A,C,B,D].
-			for( j = forwardedItemIndex.Count - 1; j >= 0; j-- )
+			for( j = movedItems.Count - 1; j >= 0; j-- )
 			{
-				graphList.Add(forwardedItemIndex[j]);
+				graphList.Add(movedItems[j]);
 			}
 			if( ids.Count > 0 )
 			{
@@ -540,7 +540,7 @@ namespace DrawControl
 				drawCanvas.SendSendToBackMessage(ids);
 			}
 			drawCanvas.Refresh();
-			return forwardedItemIndex.Count > 0;
+			return movedItems.Count > 0;
 		}
 
 		[SecurityPermissionAttribute(SecurityAction.Demand, SerializationFormatter=true)]
