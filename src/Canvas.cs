@@ -220,89 +220,89 @@ namespace DrawControl
 			}
 		}
 
-		internal void SetAddedGraph(GraphBase e)
+		internal void SetAddedGraph(GraphBase newValue)
 		{
-			addedGraph = e;
+			addedGraph = newValue;
 		}
 
-		internal void SetResizedGraph(GraphBase e)
+		internal void SetResizedGraph(GraphBase newValue)
 		{
-			resizedGraph = e;
+			resizedGraph = newValue;
 		}
 	
-		internal void SetMovedGraphs(System.Collections.ArrayList e)
+		internal void SetMovedGraphs(System.Collections.ArrayList newValue)
 		{
-			movedGraphs = e;
+			movedGraphs = newValue;
 		}
 
-		internal void SetIndexChangedGraphs(System.Collections.ArrayList e)
+		internal void SetIndexChangedGraphs(System.Collections.ArrayList newValue)
 		{
-			indexChangedGraphs = e;
+			indexChangedGraphs = newValue;
 		}
 
-		internal void SetUndoAddedGraph(GraphBase e)
+		internal void SetUndoAddedGraph(GraphBase newValue)
 		{
-			undoAddedGraph = e;
+			undoAddedGraph = newValue;
 		}
 
-		internal void SetUndoResizedGraph(GraphBase e)
+		internal void SetUndoResizedGraph(GraphBase newValue)
 		{
-			undoResizedGraph = e;
+			undoResizedGraph = newValue;
 		}
 
-		internal void SetUndoMovedGraphs(System.Collections.ArrayList e)
+		internal void SetUndoMovedGraphs(System.Collections.ArrayList newValue)
 		{
-			undoMovedGraphs = e;
+			undoMovedGraphs = newValue;
 		}
 
-		internal void SetUndoDeletedGraphs(System.Collections.ArrayList e)
+		internal void SetUndoDeletedGraphs(System.Collections.ArrayList newValue)
 		{
-			undoDeletedGraphs = e;
+			undoDeletedGraphs = newValue;
 		}
 
-		internal void SetUndoColors(System.Collections.ArrayList e)
+		internal void SetUndoColors(System.Collections.ArrayList newValue)
 		{
-			undoColors = e;
+			undoColors = newValue;
 		}
 
-		internal void SetUndoWidths(System.Collections.ArrayList e)
+		internal void SetUndoWidths(System.Collections.ArrayList newValue)
 		{
-			undoWidths = e;
+			undoWidths = newValue;
 		}
 
-		internal void SetUndoFontFamilies(System.Collections.ArrayList e)
+		internal void SetUndoFontFamilies(System.Collections.ArrayList newValue)
 		{
-			undoFontFamilies = e;
+			undoFontFamilies = newValue;
 		}
 
-		internal void SetUndoFontSizes(System.Collections.ArrayList e)
+		internal void SetUndoFontSizes(System.Collections.ArrayList newValue)
 		{
-			undoFontSizes = e;
+			undoFontSizes = newValue;
 		}
 
-		internal void SetUndoFontStyles(System.Collections.ArrayList e)
+		internal void SetUndoFontStyles(System.Collections.ArrayList newValue)
 		{
-			undoFontStyles = e;
+			undoFontStyles = newValue;
 		}
 
-		internal void SetUndoText(System.Collections.ArrayList e)
+		internal void SetUndoText(System.Collections.ArrayList newValue)
 		{
-			undoText = e;
+			undoText = newValue;
 		}
 
-		internal void SetUndoPointerImages(System.Collections.ArrayList e)
+		internal void SetUndoPointerImages(System.Collections.ArrayList newValue)
 		{
-			undoPointerImages = e;
+			undoPointerImages = newValue;
 		}
 
-		internal void SetUndoSendToBack(System.Collections.ArrayList e)
+		internal void SetUndoSendToBack(System.Collections.ArrayList newValue)
 		{
-			undoSendToBack = e;
+			undoSendToBack = newValue;
 		}
 
-		internal void SetUndoBringToFront(System.Collections.ArrayList e)
+		internal void SetUndoBringToFront(System.Collections.ArrayList newValue)
 		{
-			undoBringToFront = e;
+			undoBringToFront = newValue;
 		}
 
 		internal System.Drawing.Rectangle GetFocusRectangle()
@@ -310,14 +310,14 @@ namespace DrawControl
 			return focusRectangle;
 		}
 
-		internal void SetFocusRectangle(System.Drawing.Rectangle e)
+		internal void SetFocusRectangle(System.Drawing.Rectangle newValue)
 		{
-			focusRectangle = e;
+			focusRectangle = newValue;
 		}
 
-		internal void SetFocusRectangleVisible(bool e)
+		internal void SetFocusRectangleVisible(bool newValue)
 		{
-			showFocusRectangle = e;
+			showFocusRectangle = newValue;
 		}
 
 		private void InitializeComponent()
