@@ -1,5 +1,5 @@
 /*
- * Stand-in, not the original: the first commit hides some of Canvas's strings behind c.ba(id).
+ * Stand-in, not the original: the library hides some of Canvas's strings behind c.ba(id).
  * This stand-in decodes nothing; it returns the id's invariant text, so each id is one fixed name
  * (the clipboard format, the console prefixes, the font-style names ParseFontStyle compares).
  */
