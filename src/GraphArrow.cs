@@ -215,7 +215,7 @@ namespace DrawControl
                 // and the line ends at (96,0). When tail equals tip the length is 0, the ratio is
                 // infinite or NaN, Convert.ToInt16 throws, and the catch leaves the arrow undrawn.
                 vectorLength = Math.Sqrt(Math.Pow(catOne, 2) + Math.Pow(catTwo, 2));
-                arrowLift = ((double)penWidth / vectorLength);
+                arrowLift = penWidth / vectorLength;
 
                 // Sqrt(Pow(Abs(d),2)) is just |d|; Convert.ToInt16 rounds to the nearest integer,
                 // with ties to even, rather than truncating.
@@ -258,7 +258,7 @@ namespace DrawControl
                 vertices[1] = new Point(_endPoint.X - (int)(-arrowSize * cosRotation - (arrowSize / 2.0 * sinRotation)),
                      _endPoint.Y - (int)(-arrowSize * sinRotation + arrowSize / 2.0 * cosRotation));
                 vertices[2] = new Point(_endPoint.X - (int)(-arrowSize * cosRotation + arrowSize / 2.0 * sinRotation),
-                    _endPoint.Y + (int)((arrowSize / 2.0 * cosRotation + arrowSize * sinRotation)));
+                    _endPoint.Y + (int)(arrowSize / 2.0 * cosRotation + arrowSize * sinRotation));
 
 				brush = new SolidBrush(penColor);
 				g.FillPolygon(brush, vertices);

@@ -359,7 +359,7 @@ namespace DrawControl
 			info.AddValue(string.Format(CultureInfo.InvariantCulture, 
                 "{0}" + GraphConsts.CMD_CMDDELIM + "{1}",
 				GraphConsts.Color, orderNumber),
-				((Color)(penColor)).ToArgb());
+				penColor.ToArgb());
 			info.AddValue(string.Format(CultureInfo.InvariantCulture,
                 "{0}" + GraphConsts.CMD_CMDDELIM + "{1}",
 				GraphConsts.PenW, orderNumber), penWidth);

@@ -120,7 +120,7 @@ namespace DrawControl
 		{
 			// The stored value is read as a Bitmap before being kept as an Image, so only Bitmap
 			// images survive a save and load.
-			this.SetImage((Image)((Bitmap)info.GetValue(String.Format(CultureInfo.InvariantCulture, GeneralHelpers.DecodeFormat("|kíể鑦剶}ẖ㛏與瑪＿爝২ō͑忰ẫ橮倽ॊ嵢"), GeneralHelpers.DecodeString("q䳮捾愥䴪怨城牋佯牻"), orderNumber), typeof(Bitmap))));
+			this.SetImage((Bitmap)info.GetValue(String.Format(CultureInfo.InvariantCulture, GeneralHelpers.DecodeFormat("|kíể鑦剶}ẖ㛏與瑪＿爝২ō͑忰ẫ橮倽ॊ嵢"), GeneralHelpers.DecodeString("q䳮捾愥䴪怨城牋佯牻"), orderNumber), typeof(Bitmap)));
 			base.LoadFromStream(info, orderNumber);
 		}
 		#endregion Serialize
